@@ -1,0 +1,9 @@
+namespace TelneLia.Service.PKI.Model
+{
+    public enum CertAlgType
+    {
+        Unknown = 0,
+        RSA = 1,
+        SM2 = 2,
+    }
+}

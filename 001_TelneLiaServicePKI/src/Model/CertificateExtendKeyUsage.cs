@@ -1,0 +1,13 @@
+using Org.TelneLia.BouncyCastle.Asn1;
+using Org.TelneLia.BouncyCastle.Asn1.X509;
+
+namespace TelneLia.Service.PKI.Model
+{
+    public class CertificateExtendKeyUsage
+    {
+        public ExtendedKeyUsage ExUseage { get; set; }
+
+        public bool IsCritical { get; set; } = false;
+
+    }
+}

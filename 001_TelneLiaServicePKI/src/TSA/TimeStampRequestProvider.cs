@@ -1,0 +1,109 @@
+using System;
+using System.Linq;
+using Org.TelneLia.BouncyCastle.Tsp;
+using Org.TelneLia.BouncyCastle.Math;
+using Org.TelneLia.BouncyCastle.Asn1.Tsp;
+using Org.TelneLia.BouncyCastle.Asn1.X509;
+using Org.TelneLia.BouncyCastle.X509;
+using Org.TelneLia.BouncyCastle.Crypto;
+using Org.TelneLia.BouncyCastle.Asn1;
+using System.IO;
+
+namespace TelneLia.Service.PKI.TSA
+{
+    public class TimeStampRequestProvider
+    {
+        private byte[] messageImprint;
+        private string alg;
+        private string tsaUrl;
+        private bool isNeedCertificateChain;
+        public TimeStampRequestProvider()
+        {
+        }
+        public TimeStampRequestProvider(byte[] messageImprint, string alg, bool isNeedCertificateChain, string tsaUrl)
+        {
+            this.messageImprint = messageImprint;
+            this.alg = alg;
+            this.tsaUrl = tsaUrl;
+            this.isNeedCertificateChain = isNeedCertificateChain;
+        }
+
+        public byte[] Request()
+        {
+            try
+            {
+                if (messageImprint.Length != 32)
+                {
+                    throw new Exception("The length of parameter(alg) is error.");
+                }
+                TimeStampRequestGenerator requestGenerator = new TimeStampRequestGenerator();
+                requestGenerator.SetCertReq(isNeedCertificateChain);
+                BigInteger nonce = BigInteger.ValueOf(DateTime.Now.Ticks + Environment.TickCount);
+                byte[] requestBytes = requestGenerator.Generate(alg, messageImprint, nonce).GetEncoded();
+
+                var responseStream = WebRequster.Post(tsaUrl, requestBytes,
+                        WebRequster.TIMESTAMP_REQUEST, "", "", 60000);
+                if (responseStream == null)
+                {
+                    return null;
+                }
+                using (MemoryStream memoryStream = new MemoryStream())
+                {
+                    byte[] bytes = new byte[1024];
+                    int bytesRequest = 0;
+                    while ((bytesRequest = responseStream.Read(bytes, 0, bytes.Length)) > 0)
+                    {
+                        memoryStream.Write(bytes, 0, bytesRequest);
+                    }
+                    TimeStampResponse ocspResponse =
+                    new TimeStampResponse(memoryStream.ToArray());
+                    return ocspResponse.GetEncoded();
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public byte[] GenerateRequest()
+        {
+            try
+            {
+                if (messageImprint.Length != 32)
+                {
+                    throw new Exception("The length of parameter(alg) is error.");
+                }
+                TimeStampRequestGenerator requestGenerator = new TimeStampRequestGenerator();
+                requestGenerator.SetCertReq(isNeedCertificateChain);
+                BigInteger nonce = BigInteger.ValueOf(DateTime.Now.Ticks + Environment.TickCount);
+                byte[] requestBytes = requestGenerator.Generate(alg, messageImprint, nonce).GetEncoded();
+                return requestBytes;
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public byte[] GetRequest(byte[] messageImprint, bool isNeedCertificateChain, string alg)
+        {
+            try
+            {
+                if (messageImprint.Length != 32)
+                {
+                    throw new Exception("The length of parameter(alg) is error.");
+                }
+                TimeStampRequestGenerator requestGenerator = new TimeStampRequestGenerator();
+                requestGenerator.SetCertReq(isNeedCertificateChain);
+                BigInteger nonce = BigInteger.ValueOf(DateTime.Now.Ticks + Environment.TickCount);
+                byte[] requestBytes = requestGenerator.Generate(alg, messageImprint, nonce).GetEncoded();
+                return requestBytes;
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+    }
+}
