@@ -1,4 +1,4 @@
-using Org.TelneLia.BouncyCastle.X509;
+using Org.BouncyCastle.X509;
 using System.Collections.Generic;
 
 namespace TelneLia.Service.PKI

@@ -10,12 +10,12 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using TelneLia.Service.PKI.Model;
-using Org.TelneLia.BouncyCastle.Asn1;
-using Org.TelneLia.BouncyCastle.Asn1.X509;
-using Org.TelneLia.BouncyCastle.OpenSsl;
-using Org.TelneLia.BouncyCastle.Utilities.Encoders;
-using Org.TelneLia.BouncyCastle.X509;
-using X509Certificate = Org.TelneLia.BouncyCastle.X509.X509Certificate;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.OpenSsl;
+using Org.BouncyCastle.Utilities.Encoders;
+using Org.BouncyCastle.X509;
+using X509Certificate = Org.BouncyCastle.X509.X509Certificate;
 
 public static class CertificateUtil
 {
@@ -202,7 +202,7 @@ public static class CertificateUtil
       AuthorityKeyIdentifier instance = AuthorityKeyIdentifier.GetInstance((object) Asn1Sequence.GetInstance((object) extensionValue.GetOctets()));
       byte[] keyIdentifier = instance.GetKeyIdentifier();
       GeneralNames authorityCertIssuer = instance.AuthorityCertIssuer;
-      Org.TelneLia.BouncyCastle.Math.BigInteger authorityCertSerialNumber = instance.AuthorityCertSerialNumber;
+      Org.BouncyCastle.Math.BigInteger authorityCertSerialNumber = instance.AuthorityCertSerialNumber;
       // Precedence is key identifier (keytype 1), then serial (3), then issuer name (2). keytype
       // is left untouched when empty or null is returned.
       if (keyIdentifier != null)

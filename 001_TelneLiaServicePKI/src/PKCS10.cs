@@ -1,7 +1,8 @@
-using Org.TelneLia.BouncyCastle.Asn1;
-using Org.TelneLia.BouncyCastle.Asn1.X509;
-using Org.TelneLia.BouncyCastle.Crypto;
-using Org.TelneLia.BouncyCastle.Pkcs;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Pkcs;
 using System;
 
 namespace TelneLia.Service.PKI
@@ -28,7 +29,7 @@ namespace TelneLia.Service.PKI
                 // Any algorithm other than RSA selects SM3 with SM2, so the key pair must match
                 // that choice; the callback, when given, produces the signature instead of the
                 // private key.
-                Pkcs10CertificationRequest csr = new Pkcs10CertificationRequest(alg == EncryptionAg.RSA ? "SHA256withRSA" : "SM3WITHSM2", x509Name, publicKey, (Asn1Set)null, privateKey, GenareateSianture);
+                Pkcs10CertificationRequest csr = new Pkcs10CertificationRequest(new Asn1TelneLiaSignatureFactory(alg == EncryptionAg.RSA ? "SHA256withRSA" : "SM3WITHSM2", GenareateSianture == null ? null : (p, data, a) => GenareateSianture(data), null, privateKey), x509Name, publicKey, (Asn1Set)null);
                 // A request that fails verification against the given public key yields an empty
                 // string, as does any exception, so callers must check for empty rather than
                 // catch.

@@ -1,13 +1,15 @@
 using TelneLia.Service.PKI.Model;
-using Org.TelneLia.BouncyCastle.Asn1;
-using Org.TelneLia.BouncyCastle.Asn1.X509;
-using Org.TelneLia.BouncyCastle.Math;
-using Org.TelneLia.BouncyCastle.OpenSsl;
-using Org.TelneLia.BouncyCastle.Pkcs;
-using Org.TelneLia.BouncyCastle.Security;
-using Org.TelneLia.BouncyCastle.X509;
-using Org.TelneLia.BouncyCastle.X509.Extension;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.OpenSsl;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
+using Org.BouncyCastle.X509.Extension;
 using System;
+using CrlEntry = TelneLia.Service.PKI.Model.CrlEntry;
 
 namespace TelneLia.Service.PKI.CRL
 {
@@ -30,7 +32,6 @@ namespace TelneLia.Service.PKI.CRL
                 X509V2CrlGenerator crlGen = new X509V2CrlGenerator();
                 crlGen.SetIssuerDN(Parameters.Issuer.SubjectDN);
                 crlGen.SetNextUpdate(DateTime.UtcNow.AddDays(Parameters.ExpiredDays));
-                crlGen.SetSignatureAlgorithm(GetSignatureAlgorithm());
                 crlGen.SetThisUpdate(DateTime.UtcNow);
                 foreach (CrlEntry entry in Parameters.CertificateList)
                 {
@@ -45,7 +46,7 @@ namespace TelneLia.Service.PKI.CRL
                    new AuthorityKeyIdentifierStructure(Parameters.Issuer.GetPublicKey()));
                 crlGen.AddExtension(X509Extensions.CrlNumber, false, new CrlNumber(BigInteger.ValueOf(Parameters.CrlNumber)));
 
-                var crl = crlGen.Generate(SignDelegate, Parameters.parameters);
+                var crl = crlGen.Generate(new Asn1TelneLiaSignatureFactory(GetSignatureAlgorithm(), SignDelegate, Parameters.parameters, null));
                 crl.Verify(Parameters.Issuer.GetPublicKey(), Parameters.isSM2SignWithHSM);
 
                 return crl;

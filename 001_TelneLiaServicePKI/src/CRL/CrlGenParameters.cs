@@ -1,5 +1,5 @@
 using TelneLia.Service.PKI.Model;
-using Org.TelneLia.BouncyCastle.X509;
+using Org.BouncyCastle.X509;
 using System.Collections.Generic;
 
 namespace TelneLia.Service.PKI.CRL

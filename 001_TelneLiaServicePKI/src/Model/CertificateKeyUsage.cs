@@ -1,5 +1,5 @@
-using Org.TelneLia.BouncyCastle.Asn1;
-using Org.TelneLia.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.X509;
 
 namespace TelneLia.Service.PKI.Model
 {

@@ -1,4 +1,4 @@
-using Org.TelneLia.BouncyCastle.Math;
+using Org.BouncyCastle.Math;
 using System;
 
 namespace TelneLia.Service.PKI.Model

@@ -1,5 +1,5 @@
 using System;
-using Org.TelneLia.BouncyCastle.Ocsp;
+using Org.BouncyCastle.Ocsp;
 
 namespace TelneLia.Service.PKI.OCSP
 {

@@ -1,9 +1,9 @@
-using Org.TelneLia.BouncyCastle.Asn1;
-using Org.TelneLia.BouncyCastle.Asn1.Ocsp;
-using Org.TelneLia.BouncyCastle.Asn1.X509;
-using Org.TelneLia.BouncyCastle.Ocsp;
-using Org.TelneLia.BouncyCastle.Utilities;
-using Org.TelneLia.BouncyCastle.X509;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.Ocsp;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Ocsp;
+using Org.BouncyCastle.Utilities;
+using Org.BouncyCastle.X509;
 using System;
 
 namespace TelneLia.Service.PKI.OCSP
@@ -163,7 +163,7 @@ namespace TelneLia.Service.PKI.OCSP
             return true;
         }
 
-        private bool ValidateResponseSignature(BasicOcspResp or, Org.TelneLia.BouncyCastle.Crypto.AsymmetricKeyParameter asymmetricKeyParameter)
+        private bool ValidateResponseSignature(BasicOcspResp or, Org.BouncyCastle.Crypto.AsymmetricKeyParameter asymmetricKeyParameter)
         {
             var valid = or.Verify(asymmetricKeyParameter);
             if (!valid)

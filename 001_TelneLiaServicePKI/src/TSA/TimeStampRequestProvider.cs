@@ -1,12 +1,12 @@
 using System;
 using System.Linq;
-using Org.TelneLia.BouncyCastle.Tsp;
-using Org.TelneLia.BouncyCastle.Math;
-using Org.TelneLia.BouncyCastle.Asn1.Tsp;
-using Org.TelneLia.BouncyCastle.Asn1.X509;
-using Org.TelneLia.BouncyCastle.X509;
-using Org.TelneLia.BouncyCastle.Crypto;
-using Org.TelneLia.BouncyCastle.Asn1;
+using Org.BouncyCastle.Tsp;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Asn1.Tsp;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.X509;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Asn1;
 using System.IO;
 
 namespace TelneLia.Service.PKI.TSA

@@ -1,11 +1,11 @@
-using Org.TelneLia.BouncyCastle.Asn1.Cms;
-using Org.TelneLia.BouncyCastle.Asn1.Cmp;
-using Org.TelneLia.BouncyCastle.Crypto;
-using Org.TelneLia.BouncyCastle.Math;
-using Org.TelneLia.BouncyCastle.Tsp;
-using Org.TelneLia.BouncyCastle.Utilities.Encoders;
-using Org.TelneLia.BouncyCastle.X509;
-using Org.TelneLia.BouncyCastle.X509.Store;
+using Org.BouncyCastle.Asn1.Cms;
+using Org.BouncyCastle.Asn1.Cmp;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Tsp;
+using Org.BouncyCastle.Utilities.Encoders;
+using Org.BouncyCastle.X509;
+using Org.BouncyCastle.X509.Store;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,7 +43,7 @@ namespace TelneLia.Service.PKI.TSA
                 if (PKIHelper.GetKeyPairFromP12(pfx, pwd, ref key, ref cas))
                 {
                     certificate = cas[0];
-                    store = X509StoreFactory.Create("Certificate/CERTIFICATE",
+                    store = X509StoreFactory.Create("Certificate/Collection",
                                     new X509CollectionStoreParameters(cas));
                 }
             }

@@ -1,7 +1,7 @@
-using Org.TelneLia.BouncyCastle.Tsp;
-using Org.TelneLia.BouncyCastle.Utilities.Encoders;
-using Org.TelneLia.BouncyCastle.X509;
-using Org.TelneLia.BouncyCastle.X509.Store;
+using Org.BouncyCastle.Tsp;
+using Org.BouncyCastle.Utilities.Encoders;
+using Org.BouncyCastle.X509;
+using Org.BouncyCastle.X509.Store;
 using System;
 using System.IO;
 

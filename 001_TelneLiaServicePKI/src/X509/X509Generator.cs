@@ -1,10 +1,11 @@
 using TelneLia.Service.PKI.Model;
 using TelneLia.Service.PKI.Model.X509;
-using Org.TelneLia.BouncyCastle.Asn1;
-using Org.TelneLia.BouncyCastle.Asn1.X509;
-using Org.TelneLia.BouncyCastle.Math;
-using Org.TelneLia.BouncyCastle.Security;
-using Org.TelneLia.BouncyCastle.X509;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,7 +34,6 @@ namespace TelneLia.Service.PKI.X509
                 gen.SetNotAfter(GetNotAfter());
                 gen.SetSubjectDN(subject);
                 gen.SetPublicKey(Parameters.Pkey);
-                gen.SetSignatureAlgorithm(GetSignatureAlgorithm());
                 //设置自己的身份辨别码
                 gen.AddExtension(
                  X509Extensions.SubjectKeyIdentifier, false, new SubjectKeyIdentifier(
@@ -89,7 +89,7 @@ namespace TelneLia.Service.PKI.X509
                     gen.AddExtension(X509Extensions.CrlDistributionPoints, false,
                             GetCRLSequence());
                 }
-                X509Certificate certificate = gen.Generate(SignDelegate, Parameters.SignParameter);
+                X509Certificate certificate = gen.Generate(new Asn1TelneLiaSignatureFactory(GetSignatureAlgorithm(), SignDelegate, Parameters.SignParameter, null));
                 certificate.Verify(Parameters.Issuer == null ? Parameters.Pkey : Parameters.Issuer.GetPublicKey(), Parameters.isSM2SignWithHSM);
                 return certificate;
             }
@@ -247,7 +247,7 @@ namespace TelneLia.Service.PKI.X509
         /// <summary>
         /// 公钥
         /// </summary>
-        public Org.TelneLia.BouncyCastle.Crypto.AsymmetricKeyParameter Pkey { get; set; }
+        public Org.BouncyCastle.Crypto.AsymmetricKeyParameter Pkey { get; set; }
         /// <summary>
         /// 签名所需要的参数 3 个参数， localkeyid，dn，counter。
         /// </summary>

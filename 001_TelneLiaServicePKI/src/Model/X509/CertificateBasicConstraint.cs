@@ -1,4 +1,4 @@
-using Org.TelneLia.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Asn1.X509;
 
 namespace TelneLia.Service.PKI.Model.X509
 {

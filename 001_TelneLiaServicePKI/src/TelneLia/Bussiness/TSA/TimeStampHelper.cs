@@ -1,18 +1,23 @@
-using Org.TelneLia.BouncyCastle.Tsp;
-using Org.TelneLia.BouncyCastle.Math;
+using Org.BouncyCastle.Tsp;
+using Org.BouncyCastle.Math;
 using System;
 using TelneLia.Service.PKI;
 using System.Collections.Generic;
-using Org.TelneLia.BouncyCastle.X509;
-using Org.TelneLia.BouncyCastle.Cms;
-using Org.TelneLia.BouncyCastle.Security;
-using Org.TelneLia.BouncyCastle.Utilities.Encoders;
-using Org.TelneLia.BouncyCastle.X509.Store;
+using Org.BouncyCastle.X509;
+using Org.BouncyCastle.Cms;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.Utilities.Encoders;
+using Org.BouncyCastle.X509.Store;
 
 namespace TelneLia.Bussiness.TSA
 {
     public class TimeStampHelper
     {
+        /// <summary>
+        /// Base address that unknown TSA signing certificates are downloaded from.
+        /// </summary>
+        public static string TsaCertificateBaseUrl { get; set; } = "http://tsa.timestamp-authority.example/cer/";
+
         private static Dictionary<string, X509Certificate> TsaCertificateCache = new Dictionary<string, X509Certificate>();
 
         static X509Certificate rfcCertificate = (X509Certificate)TelneLia.Service.PKI.PKIHelper.PemReader("-----BEGIN CERTIFICATE-----\r\nMIIEjzCCA3egAwIBAgIQR88yUNWHl9dio3xNIJ+44TANBgkqhkiG9w0BAQsFADBT\r\nMQswCQYDVQQGEwJDTjEjMCEGA1UECgwaTWVTaW5jZSBUZWNobm9sb2d5IExpbWl0\r\nZWQxHzAdBgNVBAMMFk1lU2luY2UgVFNBIFNpZ25pbmcgQ0EwHhcNMTgwNTE1MDUy\r\nODM4WhcNMjYwNTE1MDUyODM4WjBZMQswCQYDVQQGEwJDTjEjMCEGA1UECgwaTWVT\r\naW5jZSBUZWNobm9sb2d5IExpbWl0ZWQxJTAjBgNVBAMMHE1lU2luY2UgVGltZSBT\r\ndGFtcGluZyBTaWduZXIwggEiMA0GCSqGSIb3DQEBAQUAA4IBDwAwggEKAoIBAQDH\r\nSEWwoUkfccZXY5aZMB3/UYsjrGqNiDLhHlf259fMoQ+ue3lisdPcSuGNHfulxhxx\r\nEOqkssTyrR6kATKDLUX/q+F6VApNalNUpqD62BV7J1but4usFMrHeMkFQtjpA3zN\r\nQAnOeUG8xYvUBstDigYv0YF5wINsV82xcOIjHdXnf1b09LaAk3hV8FkkoFr539sz\r\nBUbDqXszhj9UBa+OWmky3J7DVpflfnkJ2sstmK8zJVc29K9sFerp4CvzCEoaCSYB\r\n2S3FFXkkLEjQj5mnh8pfjq6FmRENnr5SIBLw8dUttEamRUd8i+xiBxUK+RyEpOMo\r\nlSC/rG6JL3HaecsjIYLBAgMBAAGjggFXMIIBUzAOBgNVHQ8BAf8EBAMCB4AwFgYD\r\nVR0lAQH/BAwwCgYIKwYBBQUHAwgwCQYDVR0TBAIwADAdBgNVHQ4EFgQU0zbNcT8N\r\nw/BihCMwFkdZxX/nGJ4wHwYDVR0jBBgwFoAUT7+A/7/M8T6kyim/Q6RvEzebZJ4w\r\nYgYIKwYBBQUHAQEEVjBUMCMGCCsGAQUFBzABhhdodHRwOi8vb2NzcC5tZXNpbmNl\r\nLmNvbTAtBggrBgEFBQcwAoYhaHR0cDovL2FpYS5tZXNpbmNlLmNvbS9tcy10c2Eu\r\nY2VyMDIGA1UdHwQrMCkwJ6AloCOGIWh0dHA6Ly9jcmwubWVzaW5jZS5jb20vbXMt\r\ndHNhLmNybDBGBgNVHSAEPzA9MDsGCysGAQQBg4xXAwQDMCwwKgYIKwYBBQUHAgEW\r\nHmh0dHA6Ly93d3cubWVzaW5jZS5jb20vcG9saWN5LzANBgkqhkiG9w0BAQsFAAOC\r\nAQEANSh85+Oc+RBC1WY5Te4kNgRlQDYivdtIuJkaFqgbbS0khav9GCVBC4gGgAxS\r\nEORZwqbb0mXoW7AUgR7LhsEVT5ZMpFJJh36XTrfMTnjnhoyDBQQLqCGA0Oy9OPjQ\r\nH7+aGeSTVp7/AzjbX5bHOBO893ym3lpWYg2zuDkXfZ6dvblqVDpjSHDfN9bI9oHn\r\n7KVg0jIAeuKGTde9DkNOLzly0ZoZWNqQjcCeebxUbbqty5+wjU5qaYk/a57R+iCP\r\nLEzEvjmLF11cQjRXfUFeoeGTn5eoS0wt5OyfcUZYy5L+e6W72zEUinVr6UjN+cr1\r\nFPdUEoCLBwYmsAiLnualdI1WTg==\r\n-----END CERTIFICATE-----");
@@ -121,7 +126,7 @@ namespace TelneLia.Bussiness.TSA
                     return sm2Certificate;
                 }
 
-                var url = "http://tsa.timestamp-authority.example/cer/" + signerAndSeriaNumber.ToUpperInvariant() + ".cer";
+                var url = TsaCertificateBaseUrl + signerAndSeriaNumber.ToUpperInvariant() + ".cer";
 
                 if (TsaCertificateCache.ContainsKey(url))
                 {
@@ -135,7 +140,7 @@ namespace TelneLia.Bussiness.TSA
                     return null;
                 }
 
-                var cert = new Org.TelneLia.BouncyCastle.X509.X509CertificateParser().ReadCertificate(certByte);
+                var cert = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(certByte);
 
                 if (!TsaCertificateCache.ContainsKey(url))
                 {
