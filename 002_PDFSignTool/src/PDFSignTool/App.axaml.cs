@@ -21,6 +21,10 @@ public class App : Application
     public override void Initialize()
     {
         AvaloniaXamlLoader.Load(this);
+        // The compiled templates of RTabControl, RTextBox and PopupWindow.
+        Styles.Add(CompiledAvaloniaXaml.__AvaloniaXamlIlPopulateTrampoline.BuildRTabControlStyles(null));
+        Styles.Add(CompiledAvaloniaXaml.cq.BuildRTextBoxStyles(null));
+        Styles.Add(CompiledAvaloniaXaml.XamlClosures.BuildPopupWindowStyles(null));
     }
 
     public static Window MainWindow => (Current.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime).MainWindow;

@@ -5,13 +5,13 @@ using System.Linq;
 
 namespace AvaloniaExtend.Utilitys
 {
-    public class VisualHelp
+    public static class VisualHelp
     {
         /// <summary>
         /// Depth-first and pre-order: a matching element comes before its own matching descendants.
         /// Returns an empty list when nothing matches.
         /// </summary>
-        public static IAvaloniaList<T> GetChildrens<T>(Visual parent) where T : Visual
+        public static IAvaloniaList<T> GetChildrens<T>(this Visual parent) where T : Visual
         {
             var result = new AvaloniaList<T>();
             var visualChildrens = parent.GetVisualChildren();

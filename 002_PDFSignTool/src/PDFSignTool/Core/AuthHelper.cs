@@ -58,7 +58,7 @@ namespace PDFSignTool.Core
                     await Dispatcher.UIThread.InvokeAsync(async () =>
                     {
                         if (await Controls.MessageBox.Show(App.MainWindow, AppResource.发现新版本_请下载新版本安装) ==
-                            DialogResult.OK)
+                            Controls.MessageBoxResult.Ok)
                         {
                             System.Diagnostics.Process.Start(
                                 new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/marketing/PDF-signing-tool.htm")

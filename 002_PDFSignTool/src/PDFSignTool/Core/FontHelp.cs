@@ -47,7 +47,7 @@ namespace PDFSignTool.Core
             try
             {
                 var tf = SKFontManager.Default.CreateTypeface(path);
-                if (tf == null || tf.Style != SKTypefaceStyle.Normal)
+                if (tf == null || tf.FontStyle.Weight != (int)SKFontStyleWeight.Normal || tf.FontStyle.Slant != SKFontStyleSlant.Upright)
                 {
                     return;
                 }

@@ -1,5 +1,4 @@
 using PDFSignTool.Common;
-using PDFSignTool.Core.Extensions;
 using PDFSignTool.Models;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;

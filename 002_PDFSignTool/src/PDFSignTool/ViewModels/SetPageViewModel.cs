@@ -11,8 +11,6 @@ using ReactiveUI.Fody.Helpers;
 using ReactiveUI.Validation.Abstractions;
 using ReactiveUI.Validation.Contexts;
 using ReactiveUI.Validation.Extensions;
-using ReactiveUI.Validation.Helpers;
-using ReactiveUI.Validation.Rules;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;
@@ -174,6 +172,13 @@ public class SetPageViewModel : ViewModelBase
 
     [Reactive]
     public ThemeMode ThemeMode { get; set; } = ThemeMode.Industrial;
+
+    public SetPageViewModel()
+    {
+        LoadSignWay();
+        LoadFont();
+        this.WhenAnyValue(x => x.WatermarkContent, x => x.FontInfo).Subscribe(OnWatermarkFontChanged);
+    }
 
     public static SetPageViewModel GetInstance(bool isView = false, bool isCreate = false)
     {

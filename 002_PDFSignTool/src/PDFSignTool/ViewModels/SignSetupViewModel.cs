@@ -96,7 +96,7 @@ namespace PDFSignTool.ViewModels
                 }
             }
 
-            var setting = SetPageViewModel.GetInstance(addSigPage: false, stamp: false);
+            var setting = SetPageViewModel.GetInstance(isView: false, isCreate: false);
 
             // Files are signed one at a time, in list order.
             foreach (var pdf in config!.Pdfs)

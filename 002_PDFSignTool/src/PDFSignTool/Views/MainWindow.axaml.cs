@@ -34,7 +34,7 @@ namespace PDFSignTool.Views
         private void SelfAdaption()
         {
             //获取屏幕宽高
-            var sceenRect = Screens.Primary.WorkingArea;
+            var sceenRect = (Screens.Primary ?? Screens.All[0]).WorkingArea;
             var screenHeigh = sceenRect.Height;
             var screenWidth = sceenRect.Width;
 

@@ -6,17 +6,12 @@ using ReactiveUI;
 using PDFSignTool.ViewModels;
 using Avalonia;
 using NLog;
-using MuPDFCore.MuPDFWrapper;
 using PDFSignTool.Models;
 using ReactiveUI.Validation.Extensions;
 using PDFSignTool.Common;
-using TelneLia.Core.Enums;
 using Avalonia.Platform.Storage;
 using PDFSignTool.Controls;
 using TelneLia.Core.Lang;
-using static TelneLia.Core.Helper.DateTimeHelper;
-using PDFSignTool.Services.ConfigurationService;
-using PDFSignTool.Services;
 using Avalonia.Controls.Templates;
 using Avalonia.Data;
 using Avalonia.Layout;
@@ -36,21 +31,21 @@ namespace PDFSignTool.Views
         /// These converter and rule instances are static, so every SettingPage shares them and they
         /// must keep no per-page state.
         /// </summary>
-        private static readonly EnumToBooleanConverter EnumToBoolean = new EnumToBooleanConverter();
+        public static readonly EnumToBooleanConverter EnumToBoolean = new EnumToBooleanConverter();
 
-        private static readonly ColorToBrushConverter ColorToBrush = new ColorToBrushConverter();
+        public static readonly ColorToBrushConverter ColorToBrush = new ColorToBrushConverter();
 
-        private static readonly SuffixRule SuffixValidation = new SuffixRule();
+        public static readonly SuffixRule SuffixValidation = new SuffixRule();
 
-        private static readonly NumberValdations NumberValidation = new NumberValdations();
+        public static readonly NumberValdations NumberValidation = new NumberValdations();
 
-        private static readonly SizeRule SizeValidation = new SizeRule();
+        public static readonly SizeRule SizeValidation = new SizeRule();
 
         /// <summary>
         /// Item template for entries that expose DisplayValue, with the text indented 5 px and
         /// centred vertically.
         /// </summary>
-        private static readonly FuncDataTemplate<object> DisplayValueTemplate = new FuncDataTemplate<object>((item, scope) =>
+        public static readonly FuncDataTemplate<object> DisplayValueTemplate = new FuncDataTemplate<object>((item, scope) =>
             new Border
             {
                 Padding = new Thickness(5, 0, 0, 0),
@@ -65,7 +60,7 @@ namespace PDFSignTool.Views
         /// Each font entry is drawn in its own FontFamily, so the list previews every font by its
         /// FontName.
         /// </summary>
-        private static readonly FuncDataTemplate<object> FontItemTemplate = new FuncDataTemplate<object>((item, scope) =>
+        public static readonly FuncDataTemplate<object> FontItemTemplate = new FuncDataTemplate<object>((item, scope) =>
             new Border
             {
                 Padding = new Thickness(5, 0, 0, 0),

@@ -17,6 +17,8 @@ public partial class Fonts : ResourceDictionary
         // Loading Fonts.axaml reads ChineseFontFamily through x:Static, so the embedded font gets
         // registered during this call.
         AvaloniaXamlLoader.Load(this);
+        // Avalonia's x:Static can't be a keyed dictionary entry, so the resource is set here.
+        this["ChineseFontFamily"] = new FontFamily(ChineseFontFamily);
     }
 
     private static string? _chineseFontFamily;
@@ -43,7 +45,7 @@ public partial class Fonts : ResourceDictionary
                 FontManager.Current.AddFontCollection(typefaces);
                 // The name comes from the font file itself, so it matches the family registered
                 // above.
-                _chineseFontFamily = typefaces.First().FontFamily.Source;
+                _chineseFontFamily = $"{typefaces.Key}#{typefaces.First().Name}";
             }
             return _chineseFontFamily;
         }
