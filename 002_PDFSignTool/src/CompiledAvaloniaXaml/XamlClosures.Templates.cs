@@ -247,6 +247,13 @@ namespace CompiledAvaloniaXaml
             style.Add(new Setter(Avalonia.Input.InputElement.CursorProperty, new Avalonia.Input.Cursor(Avalonia.Input.StandardCursorType.Ibeam)));
             context.PopParent();
             styles.Add(style);
+            // The floating watermark is not used: hidden, it leaves the text its full height.
+            var floating = new Style
+            {
+                Selector = Selectors.Name(Selectors.OfType(Selectors.Template(Selectors.OfType(null, typeof(RTextBox))), typeof(TextBlock)), "PART_FloatingWatermark")
+            };
+            floating.Add(new Setter(Visual.IsVisibleProperty, false));
+            styles.Add(floating);
             context.PopParent();
             return styles;
         }
