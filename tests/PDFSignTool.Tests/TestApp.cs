@@ -5,6 +5,8 @@ using PDFSignTool;
 
 [assembly: AvaloniaTestApplication(typeof(PDFSignTool.Tests.TestAppBuilder))]
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+// One app for the run, as the program has: its font collection is registered once a process.
+[assembly: AvaloniaTestIsolation(AvaloniaTestIsolationLevel.PerAssembly)]
 
 namespace PDFSignTool.Tests;
 

@@ -254,6 +254,10 @@ public class SetPageViewModel : ViewModelBase
         {
             Errors = new List<object> { error };
         }
+        else
+        {
+            Errors = null;
+        }
     }
 
     public bool CheckGlyphExist(out string error)

@@ -36,7 +36,7 @@ namespace TelneLia.Core.Helper
                     try
                     {
                         File.Delete(file);
-                        Files.Remove(file);
+                        Files.RemoveAll(f => f == file);
                     }
                     catch (Exception)
                     {

@@ -1,0 +1,311 @@
+using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Media;
+using Avalonia.Threading;
+using iTextSharp.text.pdf;
+using PDFSignTool.Controls;
+using PDFSignTool.Core;
+using PDFSignTool.Models;
+using PDFSignTool.ViewModels;
+using PDFSignTool.Views;
+using TelneLia.Core;
+using TelneLia.Core.Helper;
+using TelneLia.Core.Lang;
+
+namespace PDFSignTool.Tests;
+
+/// <summary>The program's jobs, through its own classes as the program joins them.</summary>
+public class ProgramJobTests
+{
+    private readonly string dir = Fixtures.NewDir();
+
+    private SealSetupViewModel Seal(string password = "pw") => new()
+    {
+        CertFrom = CertSource.File,
+        CertPath = Fixtures.Pfx(dir, Fixtures.Certificate()),
+        CertPassword = password,
+        SealImage = Fixtures.Seal(dir)
+    };
+
+    private static SetPageViewModel Setting(string suffix)
+    {
+        var setting = SetPageViewModel.GetInstance(isView: false, isCreate: true);
+        setting.PositionMethod = PositionMethod.PositionDirectlyCtrl;
+        setting.LocationX = 100;
+        setting.LocationY = 100;
+        setting.Suffix = suffix;
+        return setting;
+    }
+
+    [AvaloniaFact]
+    public async Task P1_MainWindowHasTheFourTabsAndTheTrialCheckIsRefused()
+    {
+        var window = new MainWindow();
+        window.Show();
+        var tabs = window.FindControl<RTabControl>("MainMenuTab")!;
+        Assert.Equal(new object[] { "批量签名", "可视签名", "加密/解密", "设置" }, tabs.Items.Cast<TabItem>().Select(t => t.Header));
+
+        var trial = await AuthHelper.CheckTrailUser();
+        Assert.NotEqual(0, trial.Code);
+        Assert.Contains(trial.Message, new[] { AppResource.请求验证失败, AppResource.获取认证信息失败_请联系客服 });
+        Assert.False(AuthModel.IsTrial);
+        Assert.False(await AuthHelper.CheckUpdate());
+    }
+
+    [AvaloniaFact]
+    public async Task P2_BatchSigningSignsEachPdfBehindTheGate()
+    {
+        var pdfs = new PdfSetupViewModel();
+        pdfs.Pdfs.Add(new SignPdfItem(Fixtures.Pdf(dir, "first")));
+        pdfs.Pdfs.Add(new SignPdfItem(Fixtures.Pdf(dir, "second")));
+        var seal = Seal();
+        var batch = new BatchSignPageViewModel(seal, pdfs, new SignSetupViewModel());
+        var config = new BatchSignConfig(batch);
+        var setting = Setting("_signed");
+
+        foreach (var pdf in config.Pdfs)
+        {
+            await SignProxy.SignAsync(pdf, config, setting);
+        }
+        Assert.All(pdfs.Pdfs, pdf =>
+        {
+            Assert.Equal(SignStatus.Succeed, pdf.Status);
+            Assert.EndsWith("_signed.pdf", pdf.Description);
+            Fixtures.VerifiedSignature(pdf.Description!, out var position);
+            Assert.Equal(new[] { 1f, 100, 100, 220, 220 }, position);
+        });
+
+        var signedAgain = new SignPdfItem(pdfs.Pdfs[0].Description);
+        await SignProxy.SignAsync(signedAgain, config, setting);
+        Assert.Equal(SignStatus.Skipped, signedAgain.Status);
+
+        seal.CertPassword = "wrong";
+        var wrongPassword = new SignPdfItem(Fixtures.Pdf(dir, "third"));
+        await SignProxy.SignAsync(wrongPassword, new BatchSignConfig(batch), setting);
+        Assert.Equal(SignStatus.Failed, wrongPassword.Status);
+        Assert.StartsWith("签署失败", wrongPassword.StatusText);
+
+        // The batch's own command checks the network and the licence first: it refuses here.
+        pdfs.Pdfs.Add(new SignPdfItem(Fixtures.Pdf(dir, "fourth")));
+        string? shown = null;
+        batch.SignSetup.SignDoneAction.RegisterHandler(context => { shown = context.Input; context.SetOutput(System.Reactive.Unit.Default); });
+        using (batch.SignSetup.Activator.Activate())
+        {
+            await Assert.ThrowsAnyAsync<Exception>(() => batch.SignSetup.Sign.Execute(new BatchSignConfig(batch)).ToTask());
+        }
+        Assert.Contains(shown, new[] { "请确保网络已连接", AppResource.请求验证失败, AppResource.获取认证信息失败_请联系客服 });
+        Assert.Equal(SignStatus.Ready, pdfs.Pdfs[2].Status);
+    }
+
+    [AvaloniaFact]
+    public async Task P3_VisualSigningSignsAtThePageAndPlaceOfTheStamp()
+    {
+        var pdf = Fixtures.Pdf(dir, "page one", "page two");
+        var config = new VisualSignConfig(new VisualSignPageViewModel(Seal(), new SignSetupSimpleViewModel(), new OpenPdfViewModel()));
+        var window = new DisplayPdfWindow(pdf, config);
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+        window.FindControl<ComboBox>("ScaleCombo")!.SelectedItem = 50;
+        Dispatcher.UIThread.RunJobs();
+        var pages = window.FindControl<StackPanel>("PagePanel")!.Children.Cast<Grid>().ToList();
+        Assert.Equal(2, pages.Count);
+        Assert.Equal(421, pages[1].Height);
+
+        var click = pages[1].TranslatePoint(new Avalonia.Point(150, 200), window)!.Value;
+        window.MouseDown(click, MouseButton.Left);
+        window.MouseUp(click, MouseButton.Left);
+        var stamp = Assert.Single(pages[1].Children.OfType<SignStamp>());
+        Assert.Equal(2, stamp.SignPage);
+
+        // What the sign button does once its licence check passes.
+        config.SignPage = stamp.SignPage;
+        config.SignLocation = stamp.SignLocation(50);
+        var item = new SignPdfItem(pdf);
+        await SignProxy.SignAsync(item, config, Setting("_visual"));
+        Fixtures.VerifiedSignature(item.Description!, out var position);
+        Assert.Equal(2, position[0]);
+        Assert.Equal((float)config.SignLocation.LeftBottom.X, position[1], 1);
+        Assert.Equal((float)config.SignLocation.LeftBottom.Y, position[2], 1);
+        Assert.Equal((float)config.SignLocation.Bound!.Width, position[3] - position[1], 1);
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task P4_EncryptsToACerAndDecryptsWithThePfx()
+    {
+        var recipient = Fixtures.Certificate("Recipient");
+        var pdf = Fixtures.Pdf(dir, "secret text");
+        var cert = new CertSetupViewModel { CertFrom = CertSource.File, CertPath = Fixtures.Cer(dir, recipient), EncryptType = EncryptEnum.Encrypt };
+        EncOrDecConfig Config(string path)
+        {
+            var pdfs = new PdfSetupViewModel();
+            pdfs.Pdfs.Add(new SignPdfItem(path));
+            return new EncOrDecConfig(new EncOrDecPageViewModel(cert, pdfs));
+        }
+
+        var encrypt = Config(pdf);
+        await EncryptProxy.EncryptAsync(encrypt.Pdfs[0], encrypt);
+        var encrypted = encrypt.Pdfs[0].Description!;
+        Assert.Equal(SignStatus.Succeed, encrypt.Pdfs[0].Status);
+        Assert.ThrowsAny<Exception>(() => new PdfReader(encrypted));
+
+        cert.EncryptType = EncryptEnum.Decrypt;
+        cert.CertPath = Fixtures.Pfx(dir, recipient);
+        cert.CertPassword = "wrong";
+        var wrong = Config(encrypted);
+        await EncryptProxy.DecryptAsync(wrong.Pdfs[0], wrong);
+        Assert.Equal(SignStatus.Failed, wrong.Pdfs[0].Status);
+
+        cert.CertPassword = "pw";
+        var decrypt = Config(encrypted);
+        await EncryptProxy.DecryptAsync(decrypt.Pdfs[0], decrypt);
+        var reader = new PdfReader(decrypt.Pdfs[0].Description);
+        Assert.False(reader.IsEncrypted());
+        using (var text = UglyToad.PdfPig.PdfDocument.Open(decrypt.Pdfs[0].Description))
+        {
+            Assert.Contains("secret text", text.GetPage(1).Text);
+        }
+
+        // A store certificate can't decrypt: the code answers with its own text.
+        cert.CertFrom = CertSource.Store;
+        var store = Config(encrypted);
+        await EncryptProxy.DecryptAsync(store.Pdfs[0], store);
+        Assert.Equal("请选择正确的证书", store.Pdfs[0].Description);
+    }
+
+    [AvaloniaFact]
+    public void P5_SettingsAreSavedLoadedAndRestored()
+    {
+        var saved = SetPageViewModel.GetInstance(isView: false, isCreate: true);
+        saved.Suffix = "_ok";
+        saved.SignAlgo = SignAlgo.SHA384;
+        saved.PageNum = 3;
+        saved.WatermarkColor = Color.Parse("#80112233");
+        saved.ThemeMode = ThemeMode.Dark;
+        saved.Save();
+        try
+        {
+            var loaded = SetPageViewModel.GetInstance(isView: true);
+            Assert.Equal("_ok", loaded.Suffix);
+            Assert.Equal(SignAlgo.SHA384, loaded.SignAlgo);
+            Assert.Equal(3, loaded.PageNum);
+            Assert.Equal(Color.Parse("#80112233"), loaded.WatermarkColor);
+            Assert.Equal(ThemeMode.Dark, loaded.ThemeMode);
+            Assert.Same(loaded, SetPageViewModel.GetInstance());
+
+            var defaults = SetPageViewModel.GetInstance(isView: false, isCreate: true);
+            Assert.Null(defaults.Suffix);
+            Assert.Equal(ThemeMode.Industrial, defaults.ThemeMode);
+            Assert.Equal(SignWay.DigitalSignature, defaults.SignWayModel.SignWay);
+            Assert.Equal("数字签名", Assert.Single(defaults.LisSignWayModel).DisplayValue);
+        }
+        finally
+        {
+            File.Delete(Path.Combine(ParameterCache.SettingsPath, "ProjectConfig.xml"));
+        }
+    }
+
+    [AvaloniaFact]
+    public void P5_GlyphCheckNamesTheCharactersTheFontLacks()
+    {
+        var setting = SetPageViewModel.GetInstance(isView: false, isCreate: true);
+        setting.FontInfo = new FontInfo { FontFamily = new FontFamily(PDFSignToolPro.Styles.Fonts.ChineseFontFamily), FontName = "Noto Serif SC" };
+        setting.WatermarkContent = "仅供内部使用";
+        Assert.True(setting.CheckGlyphExist(out var none), none);
+        Assert.True(setting.IsFontMatch);
+
+        setting.WatermarkContent = "仅供\u0E01";
+        Assert.False(setting.CheckGlyphExist(out var error));
+        Assert.Equal("字符 '\u0E01' 不包含于该字体", error);
+        Assert.False(setting.IsFontMatch);
+    }
+
+    [AvaloniaFact]
+    public async Task P6_ActivationNeedsACodeAndIsRefused()
+    {
+        var dialog = new RegisterPage();
+        dialog.Show();
+        var vm = dialog.ViewModel!;
+
+        Assert.False(await vm.Register.Execute());
+        Assert.Equal(AppResource.请填写授权码, vm.AcitvationCodeError);
+
+        vm.ActivationCode = "ABCD-EFGH-1234";
+        Assert.False(await vm.Register.Execute());
+        Assert.Contains(vm.AcitvationCodeError, new[] { AppResource.请求激活失败, AppResource.获取认证信息失败_请联系客服 });
+        Assert.True(dialog.IsVisible);
+        dialog.Close();
+    }
+
+    [Fact]
+    public async Task P7_LinksOpenThroughTheDesktopShell()
+    {
+        var opened = Path.Combine(dir, "opened.txt");
+        var opener = Path.Combine(dir, "xdg-open");
+        File.WriteAllText(opener, $"#!/bin/sh\necho \"$1\" > {opened}\n");
+        File.SetUnixFileMode(opener, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        var path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
+        try
+        {
+            FileDialogHelper.OpenFile("https://shop.example/ApplyForClient.html");
+            for (int i = 0; i < 50 && !File.Exists(opened); i++)
+            {
+                await Task.Delay(100);
+            }
+            Assert.Equal("https://shop.example/ApplyForClient.html", File.ReadAllText(opened).Trim());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
+    }
+
+    [Fact]
+    public void P8_SealSetupIsStoredWithItsPasswordEncryptedAndRestored()
+    {
+        var stored = Path.Combine(ParameterCache.SettingsPath, "sealsetup.json");
+        var seal = new SealSetupViewModel();
+        using (seal.Activator.Activate())
+        {
+            seal.CertPath = "/certs/signer.pfx";
+            seal.CertPassword = "s3cret";
+            seal.SealImage = "/seals/seal.png";
+            seal.ShowImageOnly = true;
+        }
+        try
+        {
+            var json = System.Text.Json.JsonDocument.Parse(File.ReadAllText(stored)).RootElement;
+            Assert.Equal(DESEncryptHelper.Encrypt("s3cret"), json.GetProperty("CertPassword").GetString());
+
+            var restored = new SealSetupViewModel();
+            Assert.Equal("/certs/signer.pfx", restored.CertPath);
+            Assert.Equal("s3cret", restored.CertPassword);
+            Assert.Equal("/seals/seal.png", restored.SealImage);
+            Assert.True(restored.ShowImageOnly);
+        }
+        finally
+        {
+            File.Delete(stored);
+        }
+    }
+
+    [Fact]
+    public void P9_TempCopiesAreRemovedOnTheNextStart()
+    {
+        var temp = TempFileManager.GenerateTempFrom(Fixtures.Pdf(dir, "copy me"));
+        TempFileManager.Save();
+        Assert.True(File.Exists(temp));
+
+        using (new MainWindowViewModel().Activator.Activate())
+        {
+            Assert.False(File.Exists(temp));
+        }
+        Assert.DoesNotContain(temp, File.ReadAllLines(Path.Combine(ParameterCache.SettingsPath, "tempfiles.txt")));
+    }
+}
