@@ -211,6 +211,19 @@ public class ProgramJobTests
     }
 
     [AvaloniaFact]
+    public void P5_SettingPageShowsTheSettingsAndMarksInvalidInput()
+    {
+        var page = new SettingPage();
+        new Window { Content = page }.Show();
+        var pageNum = page.FindControl<RTextBox>("PageNumTxt")!;
+        Assert.Equal("1", pageNum.Text);
+
+        pageNum.Text = "0";
+        Assert.True(DataValidationErrors.GetHasErrors(pageNum));
+        Assert.Contains("页码必须大于0", DataValidationErrors.GetErrors(pageNum)!.First()!.ToString());
+    }
+
+    [AvaloniaFact]
     public void P5_GlyphCheckNamesTheCharactersTheFontLacks()
     {
         var setting = SetPageViewModel.GetInstance(isView: false, isCreate: true);

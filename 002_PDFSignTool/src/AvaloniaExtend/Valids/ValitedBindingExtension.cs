@@ -41,12 +41,12 @@ namespace AvaloniaExtend.Valids
             // when the binding fails.
             var t = new Binding(Path)
             {
-                Source = Source,
+                Source = Source ?? AvaloniaProperty.UnsetValue,
                 RelativeSource = RelativeSource,
                 ElementName = ElementName,
                 Converter = validationConverter,
                 ConverterParameter = ConverterParameter,
-                FallbackValue = FallbackValue
+                FallbackValue = FallbackValue ?? AvaloniaProperty.UnsetValue
             };
             
             return t;
