@@ -179,6 +179,26 @@ public class ProgramJobTests
     }
 
     [AvaloniaFact]
+    public void P4_ModeRadiosSwitchTheCertificateChoice()
+    {
+        var page = new EncOrDecPage();
+        var window = new Window { Content = page, Width = 900, Height = 500 };
+        window.Show();
+        var setup = page.FindControl<CertSetup>("CertSetupView")!;
+        bool Visible(string name) => setup.FindControl<Control>(name)!.IsVisible;
+        Assert.True(Visible("SelectCerFromFileBtn"));
+        Assert.False(Visible("CertPasswordTxt"));
+
+        var decrypt = setup.FindControl<GoodRadioButton>("RbtnDecrypt")!.TranslatePoint(new Avalonia.Point(8, 8), window)!.Value;
+        window.MouseDown(decrypt, MouseButton.Left);
+        window.MouseUp(decrypt, MouseButton.Left);
+        Assert.Equal(EncryptEnum.Decrypt, setup.ViewModel!.EncryptType);
+        Assert.True(Visible("SelectFromFileBtn"));
+        Assert.False(Visible("SelectCerFromFileBtn"));
+        Assert.True(Visible("CertPasswordTxt"));
+    }
+
+    [AvaloniaFact]
     public void P5_SettingsAreSavedLoadedAndRestored()
     {
         var saved = SetPageViewModel.GetInstance(isView: false, isCreate: true);
