@@ -21,10 +21,7 @@ namespace MuPDFCore
     {
         public MuPDFContext(long storeLimit)
         {
-            StoreLimit = storeLimit;
         }
-
-        public long StoreLimit { get; }
 
         public void Dispose()
         {

@@ -2,7 +2,6 @@ using TelneLia.Core.Helper;
 using NLog;
 using PDFSignTool.Models;
 using PDFSignTool.ViewModels;
-using System.Diagnostics;
 using System.Security.Cryptography.X509Certificates;
 
 namespace PDFSignTool.Core
@@ -10,7 +9,6 @@ namespace PDFSignTool.Core
     public class SignProxy
     {
         private static readonly ILogger _logger = LogManager.GetCurrentClassLogger();
-        private static readonly Stopwatch _watch = new Stopwatch();
 
         /// <summary>
         /// 签名
@@ -37,8 +35,6 @@ namespace PDFSignTool.Core
 
         private static string SignSinglePdf(SignPdfItem pdf, SignConfigBase config, SetPageViewModel setting)
         {
-            _watch.Restart();
-
             var builder = new SignParameterBuilder(pdf.Path, config, setting);
             var parameter = builder.Build();
             X509Certificate2Collection chain;
@@ -56,8 +52,6 @@ namespace PDFSignTool.Core
             var outPath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(pdf.Path!))!,
                 Path.GetFileNameWithoutExtension(pdf.Path) + setting.Suffix + ".pdf");
             PdfSignHelper.Sign(parameter, certificate, outPath, chain);
-
-            _watch.Stop();
 
             return outPath;
         }

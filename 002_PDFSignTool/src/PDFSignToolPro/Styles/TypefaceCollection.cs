@@ -13,11 +13,9 @@ public class TypefaceCollection : EmbeddedFontCollection
 {
     public static readonly Uri CollectionKey = new("fonts:PDFSignToolPro");
 
+    /// <summary>The typefaces name the families; the fonts come from the embedded file.</summary>
     public TypefaceCollection(IEnumerable<Typeface> typefaces)
         : base(CollectionKey, new Uri("resm:PDFSignToolPro.SmallFiles.SourceHanSerifCN-Medium.ttf?assembly=PDFSignToolPro"))
     {
-        Typefaces = typefaces;
     }
-
-    public IEnumerable<Typeface> Typefaces { get; }
 }
