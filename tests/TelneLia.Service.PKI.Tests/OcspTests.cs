@@ -78,6 +78,11 @@ namespace TelneLia.Service.PKI.Tests
             Assert.False(provider.CheckValid(OCSPGenerator.Generate(Results(otherRequest, CertificateStatus.Good), Pki.Ca, null, Pki.SignWith(Pki.CaKey.Private)), ref status));
             Assert.False(provider.CheckValid((System.IO.Stream)null, ref status));
             Assert.Null(status);
+            // Update times are UTC (the tests run in UTC+8): a response made an hour from now is refused.
+            var ahead = Results(request, CertificateStatus.Good);
+            ahead[0].ThisUpdate = DateTime.UtcNow.AddHours(1);
+            ahead[0].NextUpdate = DateTime.UtcNow.AddHours(2);
+            Assert.False(provider.CheckValid(OCSPGenerator.Generate(ahead, Pki.Ca, null, Pki.SignWith(Pki.CaKey.Private)), ref status));
         }
 
         [Fact]

@@ -39,7 +39,11 @@ namespace TelneLia.Service.PKI.Tests
             Assert.InRange(time, DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
             Assert.Equal(digest, new TimeStampResponse(response).TimeStampToken.TimeStampInfo.GetMessageImprintDigest());
 
-            X509Certificate none = null;
+            // A token without certificates validates with the TSA certificate passed in, and not without it.
+            byte[] certless = new TimeStampRequestProvider(digest, Sha256, false, tsa.Url).Request();
+            X509Certificate passed = Signer.cert, none = null;
+            Assert.True(TimeStampValidateProvider.ValidateTimestampToken(certless, out DateTime _, ref passed));
+            Assert.False(TimeStampValidateProvider.ValidateTimestampToken(certless, out DateTime _, ref none));
             Assert.False(TimeStampValidateProvider.ValidateTimestampToken(new byte[] { 1 }, out DateTime _, ref none));
             Assert.False(TimeStampValidateProvider.ValidateTimestampToken((TimeStampToken)null, out DateTime? noTime, ref none));
             Assert.Throws<Exception>(() => new TimeStampRequestProvider(new byte[20], Sha256, true, tsa.Url).Request());

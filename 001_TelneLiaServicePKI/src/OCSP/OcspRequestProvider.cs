@@ -187,7 +187,7 @@ namespace TelneLia.Service.PKI.OCSP
             if (resp.NextUpdate != null)
             {
                 var nextUpdate = resp.NextUpdate.Value;
-                if (resp.NextUpdate.Value.Ticks <= DateTime.Now.Ticks)
+                if (resp.NextUpdate.Value.Ticks <= DateTime.UtcNow.Ticks)
                 {
                     return false;// 证书将在 {0} 过期
                 }
@@ -198,7 +198,7 @@ namespace TelneLia.Service.PKI.OCSP
 
         private bool ValidateThisUpdate(SingleResp resp)
         {
-            if (resp.ThisUpdate > DateTime.Now)
+            if (resp.ThisUpdate > DateTime.UtcNow)
             {
                 return false;
             }

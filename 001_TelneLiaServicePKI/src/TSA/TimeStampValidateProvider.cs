@@ -14,7 +14,6 @@ namespace TelneLia.Service.PKI.TSA
         public static bool ValidateTimestampToken(byte[] response, out DateTime time, ref X509Certificate tsaCert)
         {
             time = DateTime.MinValue;
-            tsaCert = null;
             try
             {
                 return ValidateTimestampToken(new TimeStampResponse(response).TimeStampToken, out time, ref tsaCert);
@@ -29,7 +28,6 @@ namespace TelneLia.Service.PKI.TSA
         public static bool ValidateTimestampToken(TimeStampToken tst, out DateTime time, ref X509Certificate tsaCert)
         {
             time = DateTime.MinValue;
-            tsaCert = null;
             try
             {
                 if (tst == null)
@@ -76,7 +74,6 @@ namespace TelneLia.Service.PKI.TSA
         public static bool ValidateTimestampToken(TimeStampToken tsr, out DateTime? time, ref X509Certificate tsaCert)
         {
             time = DateTime.MinValue;
-            tsaCert = null;
             DateTime temp = DateTime.MinValue;
             if (ValidateTimestampToken(tsr, out temp, ref tsaCert))
             {
