@@ -2,9 +2,11 @@ using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
+using Avalonia.LogicalTree;
 using Avalonia.Media;
 using Avalonia.Threading;
 using iTextSharp.text.pdf;
@@ -231,16 +233,60 @@ public class ProgramJobTests
     }
 
     [AvaloniaFact]
-    public void P5_SettingPageShowsTheSettingsAndMarksInvalidInput()
+    public void P5_SettingPageShowsTheRuleMessagesAndRefusesAnEmptySuffix()
     {
         var page = new SettingPage();
-        new Window { Content = page }.Show();
-        var pageNum = page.FindControl<RTextBox>("PageNumTxt")!;
-        Assert.Equal("1", pageNum.Text);
+        var window = new Window { Content = page };
+        window.Show();
+        // The page's message boxes open over App.MainWindow, the desktop lifetime's main window. The headless
+        // app has no lifetime and takes none once set up, so this page's window is put in its field.
+        var lifetimeField = typeof(Application).GetField("_applicationLifetime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!;
+        using var lifetime = new ClassicDesktopStyleApplicationLifetime { MainWindow = window, ShutdownMode = ShutdownMode.OnExplicitShutdown };
+        lifetimeField.SetValue(Application.Current, lifetime);
+        try
+        {
+            Dispatcher.UIThread.RunJobs();
+            var setting = (SetPageViewModel)page.DataContext!;
+            var suffix = page.FindControl<RTextBox>("SuffixTxt")!;
+            var pageNum = page.FindControl<RTextBox>("PageNumTxt")!;
+            var fontSize = page.FindControl<ComboBox>("FontSizeCombo")!;
+            string? Error(Control box) => DataValidationErrors.GetErrors(box)?.Single()?.ToString();
+            var click = new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent);
 
-        pageNum.Text = "0";
-        Assert.True(DataValidationErrors.GetHasErrors(pageNum));
-        Assert.Contains("页码必须大于0", DataValidationErrors.GetErrors(pageNum)!.First()!.ToString());
+            // A fresh page: the empty suffix carries its rule's message, 字号 the default size.
+            Assert.Equal(("1", 30d), (pageNum.Text, fontSize.SelectedItem));
+            Assert.Equal("后缀不能为空", Error(suffix));
+            pageNum.Text = "0";
+            Assert.Equal("页码必须大于0", Error(pageNum));
+            Assert.Equal(1, setting.PageNum);
+            pageNum.Text = "4";
+            Assert.False(DataValidationErrors.GetHasErrors(pageNum));
+            Assert.Equal(4, setting.PageNum);
+            fontSize.SelectedItem = 24d;
+            Assert.Equal(24, setting.FontSize);
+
+            page.FindControl<Button>("BtnSave")!.RaiseEvent(click);
+            Dispatcher.UIThread.RunJobs();
+            // (The licence client's start-up refusal may show over the same window.)
+            var box = window.OwnedWindows.Single(w => w.Title == "保存失败");
+            Assert.Equal("后缀不能为空", box.FindControl<TextBlock>("TextContent")!.Text);
+            box.Close();
+            Assert.Null(setting.Suffix);
+
+            page.FindControl<Button>("BtnRestoreDefault")!.RaiseEvent(click);
+            Dispatcher.UIThread.RunJobs();
+            window.OwnedWindows.Single(w => w.Title == "恢复默认").GetLogicalDescendants().OfType<Button>().First(b => (string?)b.Content == "是").RaiseEvent(click);
+            Dispatcher.UIThread.RunJobs();
+            Assert.NotSame(setting, page.DataContext);
+            Assert.Equal(30d, fontSize.SelectedItem);
+            Assert.False(DataValidationErrors.GetHasErrors(fontSize));
+            Assert.Equal("后缀不能为空", Error(suffix));
+        }
+        finally
+        {
+            lifetimeField.SetValue(Application.Current, null);
+            window.Close();
+        }
     }
 
     [AvaloniaFact]

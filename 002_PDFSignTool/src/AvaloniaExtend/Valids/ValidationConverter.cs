@@ -1,6 +1,8 @@
 using Avalonia;
+using Avalonia.Controls;
 using Avalonia.Data;
 using Avalonia.Data.Converters;
+using Avalonia.Threading;
 using Avalonia.Utilities;
 using System;
 using System.ComponentModel.DataAnnotations;
@@ -16,7 +18,33 @@ namespace AvaloniaExtend.Valids
 
         public ValidationRule ValidationRule { get; set; }
 
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        /// <summary>
+        /// 显示验证错误的控件
+        /// </summary>
+        public Control Target;
+
+        private Exception _error;
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) =>
+            Show(ConvertCore(value, targetType, parameter, culture), value, false);
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) =>
+            Show(ConvertBackCore(value, targetType, parameter, culture), value, true);
+
+        // Avalonia 11 reads no BindingNotification from a converter: its error goes onto the target
+        // control, the stored value is still shown, and a value on its way back is not written.
+        private object Show(object result, object value, bool back)
+        {
+            if (Target == null) return result;
+            _error = (result as BindingNotification)?.Error;
+            DataValidationErrors.SetError(Target, _error);
+            // A binding whose source was missing clears the errors once this value is published.
+            if (!back) Dispatcher.UIThread.Post(() => DataValidationErrors.SetError(Target, _error));
+            if (_error == null) return result;
+            return back ? BindingOperations.DoNothing : value;
+        }
+
+        private object ConvertCore(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (ValidationRule != null)
             {
@@ -38,7 +66,7 @@ namespace AvaloniaExtend.Valids
             return ValueConverter.Convert(value, targetType, parameter, culture);
         }
 
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        private object ConvertBackCore(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (ValidationRule != null)
             {

@@ -36,6 +36,7 @@ namespace AvaloniaExtend.Valids
               ValidationRule.FallbackValue = FallbackValue;
             validationConverter.ValidationRule = ValidationRule;
             validationConverter.ValueConverter = Converter;
+            validationConverter.Target = (serviceProvider.GetService(typeof(IProvideValueTarget)) as IProvideValueTarget)?.TargetObject as Avalonia.Controls.Control;
 
             // The same FallbackValue is also placed on the binding itself, so Avalonia uses it
             // when the binding fails.

@@ -110,6 +110,7 @@ public class SetPageViewModel : ViewModelBase
         24,
         26,
         29,
+        30,
         31,
         34,
         37,
