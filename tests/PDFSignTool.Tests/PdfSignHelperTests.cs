@@ -67,6 +67,7 @@ public class PdfSignHelperTests
         var missing = Parameter(pdf);
         missing.PositionMethod = SignParameterViewModel.KeywordPosition;
         missing.Keyword = "NOWHERE";
+        missing.SignPage = 0;
         Assert.Contains("NOWHERE", Assert.Throws<Exception>(() => Sign(missing)).Message);
 
         var outside = Parameter(pdf);
@@ -114,6 +115,24 @@ public class PdfSignHelperTests
     }
 
     [Fact]
+    public void ChineseTextSignsInTheSystemsCffFonts()
+    {
+        // Debian's CJK fonts (fonts-noto-cjk): OpenType with CFF outlines in a collection.
+        var parameter = Parameter(Fixtures.Pdf(dir, "1"));
+        parameter.Watermark = new WatermarkSetting { Content = "仅供内部使用", Type = 1, FontPath = "/usr/share/fonts/opentype/noto/NotoSansCJK-Regular.ttc", FontSize = 30, ARGB = new[] { 255, 230, 0, 0 } };
+        parameter.SignatureRenderMode = RenderingMode.GraphicAndDescription;
+        parameter.N2 = "张三签署";
+        var signed = Sign(parameter);
+
+        Fixtures.VerifiedSignature(signed, out _);
+        using var document = UglyToad.PdfPig.PdfDocument.Open(signed);
+        Assert.Contains("仅供内部使用", document.GetPage(1).Text);
+        var reader = new PdfReader(signed);
+        // Both the watermark's font and the one the system gives the sign-domain text are embedded whole.
+        Assert.Equal(2, Enumerable.Range(1, reader.XrefSize - 1).Select(reader.GetPdfObject).OfType<PdfDictionary>().Count(font => font.Contains(PdfName.Fontfile3)));
+    }
+
+    [Fact]
     public void TimestampComesFromTheTsaOverTheSignatureValue()
     {
         var tsaCert = Fixtures.Certificate("Test TSA", tsa: true);
@@ -136,8 +155,15 @@ public class PdfSignHelperTests
         var signature = cms.GetSignerInfos().GetSigners().Single().GetSignature();
         Assert.Equal(SHA256.HashData(signature), pkcs7.TimeStampToken.TimeStampInfo.GetMessageImprintDigest());
 
+        // A failed signing writes nothing: no new file, and a source signed onto itself (no suffix) stays as it was.
         var unanswered = Parameter(Fixtures.Pdf(dir, "1"));
         unanswered.TimeStamp = "http://127.0.0.1:1/";
-        Assert.Contains("时间戳", Assert.Throws<Exception>(() => Sign(unanswered)).Message);
+        var output = Path.Combine(dir, "unsigned.pdf");
+        Assert.Contains("时间戳", Assert.Throws<Exception>(() => PdfSignHelper.Sign(unanswered, signer, output)).Message);
+        Assert.False(File.Exists(output));
+        var source = Fixtures.Pdf(dir, "source");
+        var before = File.ReadAllBytes(source);
+        Assert.Throws<Exception>(() => PdfSignHelper.Sign(unanswered, signer, source));
+        Assert.Equal(before, File.ReadAllBytes(source));
     }
 }

@@ -128,7 +128,10 @@ public class ProgramJobTests
         config.SignPage = stamp.SignPage;
         config.SignLocation = stamp.SignLocation(50);
         var item = new SignPdfItem(pdf);
-        await SignProxy.SignAsync(item, config, Setting("_visual"));
+        // Under the default settings (keyword placement, no keyword) the stamp's page and place stand.
+        var setting = SetPageViewModel.GetInstance(isView: false, isCreate: true);
+        setting.Suffix = "_visual";
+        await SignProxy.SignAsync(item, config, setting);
         Fixtures.VerifiedSignature(item.Description!, out var position);
         Assert.Equal(2, position[0]);
         Assert.Equal((float)config.SignLocation.LeftBottom.X, position[1], 1);
