@@ -275,6 +275,9 @@ public class ProgramJobTests
             Assert.Equal("后缀不能为空", box.FindControl<TextBlock>("TextContent")!.Text);
             box.Close();
             Assert.Null(setting.Suffix);
+            var maxPageNum = page.FindControl<RTextBox>("MaxPageNumTxt")!;
+            maxPageNum.Text = "";
+            Assert.Equal("值不能为空", Error(maxPageNum));
 
             page.FindControl<Button>("BtnRestoreDefault")!.RaiseEvent(click);
             Dispatcher.UIThread.RunJobs();
@@ -284,6 +287,8 @@ public class ProgramJobTests
             Assert.Equal(30d, fontSize.SelectedItem);
             Assert.False(DataValidationErrors.GetHasErrors(fontSize));
             Assert.Equal("后缀不能为空", Error(suffix));
+            // A refused value (never written) gives way to the default too.
+            Assert.Equal(("0", false), (maxPageNum.Text, DataValidationErrors.GetHasErrors(maxPageNum)));
         }
         finally
         {

@@ -72,6 +72,8 @@ namespace PDFSignTool.Views
             // DataContext is reassigned so the bindings follow the new instance, and later saves
             // and colour picks use it too.
             _viewModel = SetPageViewModel.GetInstance(false, true);
+            // Emptied first: a binding republishes only a changed value, and a refused text was never written.
+            DataContext = null;
             DataContext = _viewModel;
         }
 
