@@ -59,7 +59,7 @@ namespace TelneLia.Service.PKI
                 webRequest.Timeout = timeout;
             }
             Uri uri = new Uri(url);
-            webRequest.Headers[HttpRequestHeader.Host] = uri.Host;
+            webRequest.Host = uri.Authority;
             if (requestBytes != null && webRequest.Headers.AllKeys.Contains("Content-Length"))
             {
                 webRequest.Headers[HttpRequestHeader.ContentLength] = requestBytes.Length.ToString();

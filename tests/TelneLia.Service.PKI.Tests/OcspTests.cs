@@ -57,7 +57,8 @@ namespace TelneLia.Service.PKI.Tests
                 Assert.True(new OCSPRequestProvider(revokedLeaf, Pki.Ca).IsRevoke());
                 Assert.False(new OCSPRequestProvider(goodLeaf, Pki.Ca).IsRevoke());
             }
-            Assert.False(new OCSPRequestProvider(revokedLeaf, Pki.Ca).IsRevoke());
+            // No answer is no proof that the certificate is good.
+            Assert.True(new OCSPRequestProvider(goodLeaf, Pki.Ca).IsRevoke());
         }
 
         [Fact]

@@ -38,6 +38,9 @@ namespace TelneLia.Service.PKI.Tests
             Assert.Equal(Signer.cert, tsaCert);
             Assert.InRange(time, DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
             Assert.Equal(digest, new TimeStampResponse(response).TimeStampToken.TimeStampInfo.GetMessageImprintDigest());
+            // A TSA certificate passed in is the one the token must be signed with.
+            X509Certificate stranger = Pki.TsaSigner().cert;
+            Assert.False(TimeStampValidateProvider.ValidateTimestampToken(response, out DateTime _, ref stranger));
 
             // A token without certificates validates with the TSA certificate passed in, and not without it.
             byte[] certless = new TimeStampRequestProvider(digest, Sha256, false, tsa.Url).Request();
@@ -64,15 +67,34 @@ namespace TelneLia.Service.PKI.Tests
             certificates.Start();
             Task.Run(async () =>
             {
-                var context = await certificates.GetContextAsync();
-                byte[] body = context.Request.Url.AbsolutePath == $"/cer/{serial}.cer" ? Signer.cert.GetEncoded() : new byte[0];
-                context.Response.StatusCode = body.Length > 0 ? 200 : 404;
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
+                while (certificates.IsListening)
+                {
+                    var context = await certificates.GetContextAsync();
+                    byte[] body = context.Request.Url.AbsolutePath == $"/cer/{serial}.cer" ? Signer.cert.GetEncoded() : new byte[0];
+                    context.Response.StatusCode = body.Length > 0 ? 200 : 404;
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
             });
             TimeStampHelper.TsaCertificateBaseUrl = baseUrl;
 
-            Assert.True(TimeStampHelper.GetTimeFromTimestampToken(token, out DateTime? time, out X509Certificate tsaCert));
+            // The downloaded certificate is taken only once it chains to a root this machine trusts.
+            Assert.False(TimeStampHelper.GetTimeFromTimestampToken(token, out _, out _));
+            using var roots = new System.Security.Cryptography.X509Certificates.X509Store(
+                System.Security.Cryptography.X509Certificates.StoreName.Root, System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser);
+            roots.Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadWrite);
+            var root = System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadCertificate(Pki.Ca.GetEncoded());
+            roots.Add(root);
+            DateTime? time;
+            X509Certificate tsaCert;
+            try
+            {
+                Assert.True(TimeStampHelper.GetTimeFromTimestampToken(token, out time, out tsaCert));
+            }
+            finally
+            {
+                roots.Remove(root);
+            }
             Assert.Equal(Signer.cert, tsaCert);
             Assert.InRange(time.Value, DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
             Assert.False(TimeStampHelper.GetTimeFromTimestampToken(new byte[] { 5 }, out _, out _));
@@ -99,6 +121,11 @@ namespace TelneLia.Service.PKI.Tests
             Assert.Null(rejected.TimeStampToken);
             Assert.False(rejecting.Information.IsSucess);
             Assert.Throws<Exception>(() => new TimeStampResponseProvider(request, TsaPfx, "wrong", ""));
+            var certificateOnly = new Org.BouncyCastle.Pkcs.Pkcs12Store();
+            certificateOnly.SetCertificateEntry("tsa", new Org.BouncyCastle.Pkcs.X509CertificateEntry(Signer.cert));
+            var pfx = new MemoryStream();
+            certificateOnly.Save(pfx, "pass".ToCharArray(), new Org.BouncyCastle.Security.SecureRandom());
+            Assert.Throws<Exception>(() => new TimeStampResponseProvider(request, pfx.ToArray(), "pass", ""));
         }
 
         [Fact]
@@ -137,6 +164,20 @@ namespace TelneLia.Service.PKI.Tests
                 Assert.NotNull(new TimeStampResponse(stream).TimeStampToken);
             }
             Assert.Null(WebRequster.Get("http://127.0.0.1:1/missing.cer", "", "", 1000));
+
+            // The Host header names the port too.
+            using var listener = new HttpListener();
+            string url = $"http://127.0.0.1:{Pki.FreePort()}/";
+            listener.Prefixes.Add(url);
+            listener.Start();
+            var host = Task.Run(async () =>
+            {
+                var context = await listener.GetContextAsync();
+                context.Response.Close();
+                return context.Request.Headers["Host"];
+            });
+            WebRequster.Post(url, request, WebRequster.TIMESTAMP_REQUEST)?.Dispose();
+            Assert.Equal(new Uri(url).Authority, host.Result);
             Assert.ThrowsAny<WebException>(() => WebRequster.Post("http://127.0.0.1:1/", request, WebRequster.OCSP_REQUEST));
         }
     }

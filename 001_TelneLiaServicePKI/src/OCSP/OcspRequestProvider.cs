@@ -38,11 +38,11 @@ namespace TelneLia.Service.PKI.OCSP
                     return cs is RevokedStatus;
                 }
 
-                return false;
+                return true;
             }
             catch (Exception)
             {
-                return false;
+                return true;
             }
         }
 

@@ -2,6 +2,7 @@ using Org.BouncyCastle.Asn1.Cms;
 using Org.BouncyCastle.Asn1.Cmp;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Security;
 using Org.BouncyCastle.Tsp;
 using Org.BouncyCastle.Utilities.Encoders;
 using Org.BouncyCastle.X509;
@@ -45,6 +46,10 @@ namespace TelneLia.Service.PKI.TSA
                     certificate = cas[0];
                     store = X509StoreFactory.Create("Certificate/Collection",
                                     new X509CollectionStoreParameters(cas));
+                }
+                else
+                {
+                    throw new Exception();
                 }
             }
             catch
@@ -90,7 +95,7 @@ namespace TelneLia.Service.PKI.TSA
             Information.GenTime = utcNow;
             //生成时间戳
             byte[] bytes = new byte[16];
-            new Random().NextBytes(bytes);
+            new SecureRandom().NextBytes(bytes);
 
             BigInteger serialNumber = new BigInteger(1, bytes);
             Information.ResponseSerialNumber = Hex.ToHexString(serialNumber.ToByteArray());

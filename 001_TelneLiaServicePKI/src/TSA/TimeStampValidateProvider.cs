@@ -47,7 +47,7 @@ namespace TelneLia.Service.PKI.TSA
                     }
                 }
 
-                if (cert == null)
+                if (tsaCert != null)
                 {
                     cert = tsaCert;
                 }

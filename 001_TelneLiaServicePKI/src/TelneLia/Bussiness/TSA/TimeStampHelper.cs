@@ -18,7 +18,7 @@ namespace TelneLia.Bussiness.TSA
         /// </summary>
         public static string TsaCertificateBaseUrl { get; set; } = "http://tsa.timestamp-authority.example/cer/";
 
-        private static Dictionary<string, X509Certificate> TsaCertificateCache = new Dictionary<string, X509Certificate>();
+        private static System.Collections.Concurrent.ConcurrentDictionary<string, X509Certificate> TsaCertificateCache = new System.Collections.Concurrent.ConcurrentDictionary<string, X509Certificate>();
 
         static X509Certificate rfcCertificate = (X509Certificate)TelneLia.Service.PKI.PKIHelper.PemReader("-----BEGIN CERTIFICATE-----\r\nMIIEjzCCA3egAwIBAgIQR88yUNWHl9dio3xNIJ+44TANBgkqhkiG9w0BAQsFADBT\r\nMQswCQYDVQQGEwJDTjEjMCEGA1UECgwaTWVTaW5jZSBUZWNobm9sb2d5IExpbWl0\r\nZWQxHzAdBgNVBAMMFk1lU2luY2UgVFNBIFNpZ25pbmcgQ0EwHhcNMTgwNTE1MDUy\r\nODM4WhcNMjYwNTE1MDUyODM4WjBZMQswCQYDVQQGEwJDTjEjMCEGA1UECgwaTWVT\r\naW5jZSBUZWNobm9sb2d5IExpbWl0ZWQxJTAjBgNVBAMMHE1lU2luY2UgVGltZSBT\r\ndGFtcGluZyBTaWduZXIwggEiMA0GCSqGSIb3DQEBAQUAA4IBDwAwggEKAoIBAQDH\r\nSEWwoUkfccZXY5aZMB3/UYsjrGqNiDLhHlf259fMoQ+ue3lisdPcSuGNHfulxhxx\r\nEOqkssTyrR6kATKDLUX/q+F6VApNalNUpqD62BV7J1but4usFMrHeMkFQtjpA3zN\r\nQAnOeUG8xYvUBstDigYv0YF5wINsV82xcOIjHdXnf1b09LaAk3hV8FkkoFr539sz\r\nBUbDqXszhj9UBa+OWmky3J7DVpflfnkJ2sstmK8zJVc29K9sFerp4CvzCEoaCSYB\r\n2S3FFXkkLEjQj5mnh8pfjq6FmRENnr5SIBLw8dUttEamRUd8i+xiBxUK+RyEpOMo\r\nlSC/rG6JL3HaecsjIYLBAgMBAAGjggFXMIIBUzAOBgNVHQ8BAf8EBAMCB4AwFgYD\r\nVR0lAQH/BAwwCgYIKwYBBQUHAwgwCQYDVR0TBAIwADAdBgNVHQ4EFgQU0zbNcT8N\r\nw/BihCMwFkdZxX/nGJ4wHwYDVR0jBBgwFoAUT7+A/7/M8T6kyim/Q6RvEzebZJ4w\r\nYgYIKwYBBQUHAQEEVjBUMCMGCCsGAQUFBzABhhdodHRwOi8vb2NzcC5tZXNpbmNl\r\nLmNvbTAtBggrBgEFBQcwAoYhaHR0cDovL2FpYS5tZXNpbmNlLmNvbS9tcy10c2Eu\r\nY2VyMDIGA1UdHwQrMCkwJ6AloCOGIWh0dHA6Ly9jcmwubWVzaW5jZS5jb20vbXMt\r\ndHNhLmNybDBGBgNVHSAEPzA9MDsGCysGAQQBg4xXAwQDMCwwKgYIKwYBBQUHAgEW\r\nHmh0dHA6Ly93d3cubWVzaW5jZS5jb20vcG9saWN5LzANBgkqhkiG9w0BAQsFAAOC\r\nAQEANSh85+Oc+RBC1WY5Te4kNgRlQDYivdtIuJkaFqgbbS0khav9GCVBC4gGgAxS\r\nEORZwqbb0mXoW7AUgR7LhsEVT5ZMpFJJh36XTrfMTnjnhoyDBQQLqCGA0Oy9OPjQ\r\nH7+aGeSTVp7/AzjbX5bHOBO893ym3lpWYg2zuDkXfZ6dvblqVDpjSHDfN9bI9oHn\r\n7KVg0jIAeuKGTde9DkNOLzly0ZoZWNqQjcCeebxUbbqty5+wjU5qaYk/a57R+iCP\r\nLEzEvjmLF11cQjRXfUFeoeGTn5eoS0wt5OyfcUZYy5L+e6W72zEUinVr6UjN+cr1\r\nFPdUEoCLBwYmsAiLnualdI1WTg==\r\n-----END CERTIFICATE-----");
         static X509Certificate sm2Certificate = (X509Certificate)TelneLia.Service.PKI.PKIHelper.PemReader("-----BEGIN CERTIFICATE-----\r\nMIIDDzCCAregAwIBAgIRAI10U5if1+yQ+4Jjz3DijxIwCgYIKoEcz1UBg3UwVzEL\r\nMAkGA1UEBhMCQ04xIzAhBgNVBAoMGk1lU2luY2UgVGVjaG5vbG9neSBMaW1pdGVk\r\nMSMwIQYDVQQDDBpNZVNpbmNlIFRTQSBTaWduaW5nIENBIFNNMjAeFw0xOTA0MDgw\r\nNjE4MThaFw0zMDA0MDgwNjE4MThaMFwxCzAJBgNVBAYTAkNOMSMwIQYDVQQKDBpN\r\nZVNpbmNlIFRlY2hub2xvZ3kgTGltaXRlZDEoMCYGA1UEAwwfTWVTaW5jZSBTTTIg\r\nVGltZXN0YW1waW5nIFNpZ25lcjBZMBMGByqGSM49AgEGCCqBHM9VAYItA0IABBRW\r\nn6PjRUbqTwSHUYJllRf3Hx6MtmTC7W5HmMAFVO68VNpB9VFaPMhgo7wK0dNB/CoB\r\nIh72m0C8i7s3fKuQRLmjggFdMIIBWTAfBgNVHSMEGDAWgBSoOM7iq1XglVuoNv+N\r\nHAF2PWpjJTAdBgNVHQ4EFgQUwl6Kgzu7F/t6EnJPvIH3kbhkL+owNgYDVR0fBC8w\r\nLTAroCmgJ4YlaHR0cDovL2NybC5tZXNpbmNlLmNvbS9tcy1zbTItdHNhLmNybDBm\r\nBggrBgEFBQcBAQRaMFgwIwYIKwYBBQUHMAGGF2h0dHA6Ly9vY3NwLm1lc2luY2Uu\r\nY29tMDEGCCsGAQUFBzAChiVodHRwOi8vYWlhLm1lc2luY2UuY29tL21zLXNtMi10\r\nc2EuY2VyMEQGA1UdIAQ9MDswOQYJKoEciZgqCAQDMCwwKgYIKwYBBQUHAgEWHmh0\r\ndHA6Ly93d3cubWVzaW5jZS5jb20vcG9saWN5LzAMBgNVHRMBAf8EAjAAMA4GA1Ud\r\nDwEB/wQEAwIHgDATBgNVHSUEDDAKBggrBgEFBQcDCDAKBggqgRzPVQGDdQNGADBD\r\nAh840OzvCqhwD2Pg0Gnu+8PA05zJZN9fm6zl2NB6+sjwAiBcwflobS0w4E0Vhe7T\r\nuSJz+5nrV2c63mU0978rBHQeMQ==\r\n-----END CERTIFICATE-----");
@@ -142,9 +142,19 @@ namespace TelneLia.Bussiness.TSA
 
                 var cert = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(certByte);
 
+                // A downloaded certificate is taken only when it chains to a root this machine trusts.
+                using (var chain = new System.Security.Cryptography.X509Certificates.X509Chain())
+                {
+                    chain.ChainPolicy.RevocationMode = System.Security.Cryptography.X509Certificates.X509RevocationMode.NoCheck;
+                    if (!chain.Build(System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadCertificate(cert.GetEncoded())))
+                    {
+                        return null;
+                    }
+                }
+
                 if (!TsaCertificateCache.ContainsKey(url))
                 {
-                    TsaCertificateCache.Add(url, cert);
+                    TsaCertificateCache.TryAdd(url, cert);
                 }
                 return cert;
             }
