@@ -9,6 +9,8 @@ using Avalonia.Input;
 using Avalonia.LogicalTree;
 using Avalonia.Media;
 using Avalonia.Threading;
+using Avalonia.VisualTree;
+using System.Windows.Input;
 using iTextSharp.text.pdf;
 using PDFSignTool.Controls;
 using PDFSignTool.Core;
@@ -57,6 +59,18 @@ public class ProgramJobTests
         Assert.Contains(trial.Message, new[] { AppResource.请求验证失败, AppResource.获取认证信息失败_请联系客服 });
         Assert.False(AuthModel.IsTrial);
         Assert.False(await AuthHelper.CheckUpdate());
+
+        // The refusal's message box: its head buttons sit in a row and show their pictures.
+        var box = new MessageBox();
+        box.Show();
+        var head = box.GetVisualDescendants().OfType<ImageButton>().ToDictionary(b => b.Name!);
+        head["btnMin"].IsVisible = true;
+        box.UpdateLayout();
+        Assert.Equal(head["btnClose"].Bounds.Y, head["btnMin"].Bounds.Y);
+        Assert.True(head["btnMin"].Bounds.Right < head["btnClose"].Bounds.X);
+        Assert.NotNull(head["btnClose"].BackgroundImage);
+        Assert.Same(head["btnClose"].BackgroundImage, head["btnClose"].GetVisualDescendants().OfType<Image>().Single().Source);
+        box.Close();
     }
 
     [AvaloniaFact]
@@ -72,8 +86,14 @@ public class ProgramJobTests
 
         foreach (var pdf in config.Pdfs)
         {
-            await SignProxy.SignAsync(pdf, config, setting);
+            // The list can't be cleared while a file of it is being signed.
+            var signing = SignProxy.SignAsync(pdf, config, setting);
+            Dispatcher.UIThread.RunJobs();
+            Assert.False(((ICommand)pdfs.ClearPdfList).CanExecute(null));
+            await signing;
         }
+        Dispatcher.UIThread.RunJobs();
+        Assert.True(((ICommand)pdfs.ClearPdfList).CanExecute(null));
         Assert.All(pdfs.Pdfs, pdf =>
         {
             Assert.Equal(SignStatus.Succeed, pdf.Status);
@@ -176,11 +196,12 @@ public class ProgramJobTests
             Assert.Contains("secret text", text.GetPage(1).Text);
         }
 
-        // A store certificate can't decrypt: the code answers with its own text.
+        // A store certificate can't decrypt: the item fails with the code's own text.
         cert.CertFrom = CertSource.Store;
         var store = Config(encrypted);
         await EncryptProxy.DecryptAsync(store.Pdfs[0], store);
-        Assert.Equal("请选择正确的证书", store.Pdfs[0].Description);
+        Assert.Equal(SignStatus.Failed, store.Pdfs[0].Status);
+        Assert.Equal("解密失败: 请选择正确的证书", store.Pdfs[0].StatusText);
     }
 
     [AvaloniaFact]
@@ -201,6 +222,16 @@ public class ProgramJobTests
         Assert.True(Visible("SelectFromFileBtn"));
         Assert.False(Visible("SelectCerFromFileBtn"));
         Assert.True(Visible("CertPasswordTxt"));
+
+        // A file picked after a store certificate is the one shown.
+        var pfx = Fixtures.Pfx(dir, Fixtures.Certificate());
+        setup.ViewModel.PromptSelectFromStore.RegisterHandler(context => context.SetOutput(Fixtures.Certificate("Store")));
+        setup.ViewModel.PromptSelectFromFile.RegisterHandler(context => context.SetOutput(pfx));
+        setup.FindControl<Button>("SelectFromStoreBtn")!.Command!.Execute(null);
+        Assert.Equal("证书库证书：Store", setup.ViewModel.CertIdentifier);
+        setup.FindControl<Button>("SelectFromFileBtn")!.Command!.Execute(null);
+        Dispatcher.UIThread.RunJobs();
+        Assert.Equal(pfx, setup.FindControl<RTextBox>("CertificatePathTxt")!.Text);
     }
 
     [AvaloniaFact]

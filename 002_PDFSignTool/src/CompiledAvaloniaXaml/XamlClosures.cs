@@ -127,6 +127,7 @@ namespace CompiledAvaloniaXaml
                 buttons.SetValue(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center, BindingPriority.Template);
                 buttons.SetValue(Layoutable.MarginProperty, new Thickness(0D, 0D, 20D, 0D), BindingPriority.Template);
                 buttons.SetValue(StackPanel.SpacingProperty, 5D, BindingPriority.Template);
+                buttons.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal, BindingPriority.Template);
 
                 var minButton = Open(b, new ImageButton());
                 buttons.Children.Add(minButton);

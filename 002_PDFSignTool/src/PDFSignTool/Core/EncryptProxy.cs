@@ -56,7 +56,7 @@ namespace PDFSignTool.Core
         {
             try
             {
-                pdf.ToWaitEncryptStatus();
+                pdf.ToWaitDecryptStatus();
                 var outPath = await Task.Run(() => DecryptSinglePdf(pdf, config));
                 pdf.ToSucceedStatus("解密成功，打开文件所在位置", outPath);
             }
@@ -73,7 +73,7 @@ namespace PDFSignTool.Core
             byte[] pfxBytes = null;
             if (config.CertFrom == CertSource.Store)
             {
-                return "请选择正确的证书";
+                throw new Exception("请选择正确的证书");
             }
             else
             {

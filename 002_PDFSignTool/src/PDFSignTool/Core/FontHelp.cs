@@ -19,7 +19,7 @@ namespace PDFSignTool.Core
                 path = Environment.GetFolderPath(Environment.SpecialFolder.Fonts);
             }
             var fontFiles = Directory.GetFiles(path, "*.*", SearchOption.AllDirectories)
-                .Where(f => FontExtensions.Contains(Path.GetExtension(f)));
+                .Where(f => FontExtensions.Contains(Path.GetExtension(f).ToLowerInvariant()));
 
             var result = new Dictionary<string, string>();
             foreach (var fontFile in fontFiles)
@@ -46,7 +46,7 @@ namespace PDFSignTool.Core
         {
             try
             {
-                var tf = SKFontManager.Default.CreateTypeface(path);
+                using var tf = SKFontManager.Default.CreateTypeface(path);
                 if (tf == null || tf.FontStyle.Weight != (int)SKFontStyleWeight.Normal || tf.FontStyle.Slant != SKFontStyleSlant.Upright)
                 {
                     return;

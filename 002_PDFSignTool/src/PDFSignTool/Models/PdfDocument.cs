@@ -15,9 +15,17 @@ namespace PDFSignTool.Models
         {
             // Store limit of 1024*256*1024 = 268,435,456 bytes (256 MiB) per document.
             context = new MuPDFContext(1024 * 256 * 1024);
-            // The whole file is read into memory first.
-            pdf = new MuPDFDocument(context, RawFile(file), InputFileTypes.PDF);
-            pages = pdf.Pages.Select(p => new PdfPage(p, pdf)).Cast<IPage>().ToList();
+            try
+            {
+                // The whole file is read into memory first.
+                pdf = new MuPDFDocument(context, RawFile(file), InputFileTypes.PDF);
+                pages = pdf.Pages.Select(p => new PdfPage(p, pdf)).Cast<IPage>().ToList();
+            }
+            catch
+            {
+                context.Dispose();
+                throw;
+            }
         }
 
         public List<IPage> Pages => pages;

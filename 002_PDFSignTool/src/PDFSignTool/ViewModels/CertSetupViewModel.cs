@@ -273,8 +273,8 @@ public class CertSetupViewModel : ViewModelBase, IValidatableViewModel
     /// </summary>
     private void SetCertPath(string path) {
         CertFrom = CertSource.File;
-        CertPath = path;
         StoreCert = null;
+        CertPath = path;
     }
     private void SetStoreCert(X509Certificate2 cert) {
         CertFrom = CertSource.Store;
@@ -298,6 +298,7 @@ public class CertSetupViewModel : ViewModelBase, IValidatableViewModel
 
         this.ClearValidationRules(v => v.CertIdentifier);
         this.ClearValidationRules(v => v.CertPassword);
+        ValidationRules();
     }
     #region Commands and Interactions
     IObservable<string> CertFromFile() => PromptSelectFromFile.Handle(Unit.Default);

@@ -1,3 +1,5 @@
+using DynamicData;
+using DynamicData.Binding;
 using PDFSignTool.Models;
 using ReactiveUI;
 using System;
@@ -53,9 +55,8 @@ public class PdfSetupViewModel : ViewModelBase
 
     private IObservable<bool> NotInOperatingStatus()
     {
-        return Observable
-            .FromEventPattern<NotifyCollectionChangedEventHandler, NotifyCollectionChangedEventArgs>(
-                h => Pdfs.CollectionChanged += h, h => Pdfs.CollectionChanged -= h)
+        return Pdfs.ToObservableChangeSet()
+            .AutoRefresh(i => i.Status)
             .Select(_ => Pdfs.All(i => i.Status != SignStatus.Signing && i.Status != SignStatus.Encrypting && i.Status != SignStatus.Decrypting))
             .StartWith(true);
     }

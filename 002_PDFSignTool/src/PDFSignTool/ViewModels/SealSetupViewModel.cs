@@ -160,7 +160,7 @@ public class SealSetupViewModel : ViewModelBase, IValidatableViewModel
 
         var subject = cert.Subject.Split(',', StringSplitOptions.TrimEntries)
             .Select(i => i.Split('=')).GroupBy(i => i.First()).ToDictionary(g => g.Key, g => g.First().Last());
-        return "证书库证书：" + subject["CN"];
+        return "证书库证书：" + subject.GetValueOrDefault("CN");
     }
 }
 

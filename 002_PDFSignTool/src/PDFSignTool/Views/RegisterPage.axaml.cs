@@ -9,18 +9,21 @@ namespace PDFSignTool.Views;
 
 public partial class RegisterPage : ReactiveWindow<RegisterPageViewModel>
 {
+    private readonly IDisposable registerSubscription;
+
     public RegisterPage()
     {
         InitializeComponent();
         ViewModel = RegisterPageViewModel.Instance;
         ViewModel.Init();
-        ViewModel.Register.Subscribe(AfterRegister);
+        registerSubscription = ViewModel.Register.Subscribe(AfterRegister);
     }
 
 
     protected override void OnClosed(EventArgs e)
     {
         base.OnClosed(e);
+        registerSubscription.Dispose();
     }
 
     #region InitializeComponent
