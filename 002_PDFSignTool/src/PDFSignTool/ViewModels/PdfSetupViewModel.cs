@@ -4,7 +4,6 @@ using PDFSignTool.Models;
 using ReactiveUI;
 using System;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Reactive.Concurrency;

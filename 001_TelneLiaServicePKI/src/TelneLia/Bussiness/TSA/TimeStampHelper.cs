@@ -2,7 +2,6 @@ using Org.BouncyCastle.Tsp;
 using Org.BouncyCastle.Math;
 using System;
 using TelneLia.Service.PKI;
-using System.Collections.Generic;
 using Org.BouncyCastle.X509;
 using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.Security;
