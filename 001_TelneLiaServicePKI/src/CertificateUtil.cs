@@ -11,6 +11,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using TelneLia.Service.PKI.Model;
 using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.GM;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Utilities.Encoders;
@@ -23,34 +24,34 @@ public static class CertificateUtil
     X509Certificate baseCert,
     string currentServerDomain)
   {
-    List<string> source = CertificateUtil.GetSAN(baseCert);
-    bool flag = false;
+    List<string> sans = CertificateUtil.GetSAN(baseCert);
+    bool matched = false;
     // A null list, from a parse failure or no extension, never matches.
-    if (source == null)
-      return flag;
-    foreach (string str in source)
+    if (sans == null)
+      return matched;
+    foreach (string san in sans)
     {
-      if (str.Contains("*."))
+      if (san.Contains("*."))
       {
-        int length = str.IndexOf("*.");
-        string oldValue = str.Substring(length + 2, str.Length - (length + 2));
-        string suffix = "." + oldValue;
+        int wildcardIndex = san.IndexOf("*.");
+        string baseDomain = san.Substring(wildcardIndex + 2, san.Length - (wildcardIndex + 2));
+        string suffix = "." + baseDomain;
         // Only one label may stand in for the "*": for "*.example.com" the suffix is
         // ".example.com", so "a.example.com" matches (first '.' at 1 = 13 - 12), "a.b.example.com"
         // fails and the bare "example.com" fails the length test.
         if (currentServerDomain.Length > suffix.Length && currentServerDomain.EndsWith(suffix, StringComparison.Ordinal) && currentServerDomain.IndexOf('.') == currentServerDomain.Length - suffix.Length)
         {
-          flag = true;
+          matched = true;
           break;
         }
       }
-      else if (str == currentServerDomain)
+      else if (san == currentServerDomain)
       {
-        flag = true;
+        matched = true;
         break;
       }
     }
-    return flag;
+    return matched;
   }
 
   public static bool IsSM2(byte[] certRaw)
@@ -59,7 +60,7 @@ public static class CertificateUtil
     return CertificateUtil.IsSM2(cert);
   }
 
-  public static bool IsSM2(X509Certificate cert) => cert.SigAlgOid == "1.2.156.10197.1.501";
+  public static bool IsSM2(X509Certificate cert) => cert.SigAlgOid == GMObjectIdentifiers.sm2sign_with_sm3.Id;
 
   public static bool IsVP(byte[] certRaw)
   {
@@ -73,9 +74,8 @@ public static class CertificateUtil
       if (valueList != null && valueList.Count > 0)
         issuerCommonName = valueList[0].ToString();
     }
-    string issuerName = issuerCommonName;
     // Exact ordinal match on the first issuer CN only, including its spacing.
-    return issuerName == "BraneNor Secure Email CA  [Run by the Issuer]";
+    return issuerCommonName == "BraneNor Secure Email CA  [Run by the Issuer]";
   }
 
   public static string GetCRLURL(X509Certificate certificate)
@@ -85,21 +85,21 @@ public static class CertificateUtil
       Asn1Object extensionValue = CertificateUtil.GetExtensionValue(certificate, X509Extensions.CrlDistributionPoints.Id);
       // Null means no extension, and empty means no URI or a parse error.
       if (extensionValue == null)
-        return (string) null;
-      CrlDistPoint instance = CrlDistPoint.GetInstance((object) extensionValue);
-      if (instance != null)
+        return null;
+      CrlDistPoint crlDistPoint = CrlDistPoint.GetInstance(extensionValue);
+      if (crlDistPoint != null)
       {
-        foreach (DistributionPoint distributionPoint in instance.GetDistributionPoints())
+        foreach (DistributionPoint distributionPoint in crlDistPoint.GetDistributionPoints())
         {
           DistributionPointName pointName = distributionPoint.DistributionPointName;
-          if (pointName.PointType == 0)
+          if (pointName.PointType == DistributionPointName.FullName)
           {
             foreach (GeneralName name in ((GeneralNames) pointName.Name).GetNames())
             {
-              // Tag 6 is uniformResourceIdentifier. The first URI in the first fullName point is
-              // returned, and relative-name points are skipped.
-              if (name.TagNo == 6)
-                return ((DerStringBase) DerIA5String.GetInstance((Asn1TaggedObject) name.ToAsn1Object(), false)).GetString();
+              // The first URI in the first fullName point is returned, and relative-name points
+              // are skipped.
+              if (name.TagNo == GeneralName.UniformResourceIdentifier)
+                return DerIA5String.GetInstance((Asn1TaggedObject) name.ToAsn1Object(), false).GetString();
             }
           }
         }
@@ -116,34 +116,34 @@ public static class CertificateUtil
   {
     Asn1Object extensionValue = CertificateUtil.GetExtensionValue(certificate, "1.3.6.1.4.1.11129.2.4.2");
     // The result is the DER of the inner extension value, not of its wrapping OCTET STRING.
-    return extensionValue == null ? (byte[]) null : extensionValue.GetEncoded();
+    return extensionValue?.GetEncoded();
   }
 
   public static string GetAIAURL(X509Certificate certificate)
   {
-    string str = (string) null;
+    string url = null;
     try
     {
       Asn1Object extensionValue = CertificateUtil.GetExtensionValue(certificate, X509Extensions.AuthorityInfoAccess.Id);
       if (extensionValue == null)
-        return (string) null;
-      foreach (AccessDescription accessDescription in AuthorityInformationAccess.GetInstance((object) extensionValue).GetAccessDescriptions())
+        return null;
+      foreach (AccessDescription accessDescription in AuthorityInformationAccess.GetInstance(extensionValue).GetAccessDescriptions())
       {
         // Only the caIssuers method is taken, and its first entry wins.
-        if (accessDescription.AccessMethod.Id == "1.3.6.1.5.5.7.48.2")
+        if (accessDescription.AccessMethod.Id == AccessDescription.IdADCAIssuers.Id)
         {
-          str = accessDescription.AccessLocation.Name.ToString();
+          url = accessDescription.AccessLocation.Name.ToString();
           break;
         }
       }
-      if (str == null)
-        str = Hex.ToHexString(certificate.GetExtensionValue(X509Extensions.AuthorityKeyIdentifier).GetEncoded());
+      if (url == null)
+        url = Hex.ToHexString(certificate.GetExtensionValue(X509Extensions.AuthorityKeyIdentifier).GetEncoded());
     }
     catch (Exception ex)
     {
       return string.Empty;
     }
-    return str;
+    return url;
   }
 
   public static string GetOCSPURL(X509Certificate certificate)
@@ -152,17 +152,17 @@ public static class CertificateUtil
     {
       Asn1Object extensionValue = CertificateUtil.GetExtensionValue(certificate, X509Extensions.AuthorityInfoAccess.Id);
       if (extensionValue == null)
-        return (string) null;
-      Asn1Sequence asn1Sequence = (Asn1Sequence) extensionValue;
-      for (int index = 0; index < asn1Sequence.Count; ++index)
+        return null;
+      Asn1Sequence accessDescriptions = (Asn1Sequence) extensionValue;
+      for (int index = 0; index < accessDescriptions.Count; ++index)
       {
-        Asn1Sequence seg = (Asn1Sequence) asn1Sequence[index];
+        Asn1Sequence accessDescription = (Asn1Sequence) accessDescriptions[index];
         // Each access description must be a two-element sequence led by the OCSP method OID. Null
         // means no such entry and empty means an error.
-        if (seg.Count == 2 && seg[0] is DerObjectIdentifier && ((DerObjectIdentifier) seg[0]).Id.Equals("1.3.6.1.5.5.7.48.1"))
+        if (accessDescription.Count == 2 && accessDescription[0] is DerObjectIdentifier && ((DerObjectIdentifier) accessDescription[0]).Id.Equals(AccessDescription.IdADOcsp.Id))
         {
-          string fromGeneralName = CertificateUtil.GetStringFromGeneralName((Asn1Object) seg[1]);
-          return fromGeneralName == null ? string.Empty : fromGeneralName;
+          string url = CertificateUtil.GetStringFromGeneralName((Asn1Object) accessDescription[1]);
+          return url ?? string.Empty;
         }
       }
     }
@@ -170,7 +170,7 @@ public static class CertificateUtil
     {
       return string.Empty;
     }
-    return (string) null;
+    return null;
   }
 
   public static string GetAuthrityKeyID(X509Certificate certificate)
@@ -199,10 +199,10 @@ public static class CertificateUtil
       Asn1OctetString extensionValue = certificate.GetExtensionValue(X509Extensions.AuthorityKeyIdentifier);
       if (extensionValue == null)
         return string.Empty;
-      AuthorityKeyIdentifier instance = AuthorityKeyIdentifier.GetInstance((object) Asn1Sequence.GetInstance((object) extensionValue.GetOctets()));
-      byte[] keyIdentifier = instance.GetKeyIdentifier();
-      GeneralNames authorityCertIssuer = instance.AuthorityCertIssuer;
-      Org.BouncyCastle.Math.BigInteger authorityCertSerialNumber = instance.AuthorityCertSerialNumber;
+      AuthorityKeyIdentifier authorityKeyIdentifier = AuthorityKeyIdentifier.GetInstance(Asn1Sequence.GetInstance(extensionValue.GetOctets()));
+      byte[] keyIdentifier = authorityKeyIdentifier.GetKeyIdentifier();
+      GeneralNames authorityCertIssuer = authorityKeyIdentifier.AuthorityCertIssuer;
+      Org.BouncyCastle.Math.BigInteger authorityCertSerialNumber = authorityKeyIdentifier.AuthorityCertSerialNumber;
       // Precedence is key identifier (keytype 1), then serial (3), then issuer name (2). keytype
       // is left untouched when empty or null is returned.
       if (keyIdentifier != null)
@@ -223,21 +223,21 @@ public static class CertificateUtil
         X509Name name = (X509Name) authorityCertIssuer.GetNames()[0].Name;
         IList oidList = name.GetOidList();
         IList valueList = name.GetValueList();
-        string str = string.Empty;
+        string organization = string.Empty;
         for (int index = 0; index < oidList.Count; ++index)
         {
-          if (oidList[index].ToString() == "2.5.4.3")
+          if (oidList[index].ToString() == X509Name.CN.Id)
             return valueList[index].ToString();
-          if (oidList[index].ToString() == "2.5.4.10")
-            str = valueList[index].ToString();
+          if (oidList[index].ToString() == X509Name.O.Id)
+            organization = valueList[index].ToString();
         }
-        if (!string.IsNullOrEmpty(str))
-          return str;
+        if (!string.IsNullOrEmpty(organization))
+          return organization;
         return string.Empty;
       }
       // Null here means the extension exists but carries none of the three fields, while empty
       // means it is missing or unreadable.
-      return (string) null;
+      return null;
     }
     catch
     {
@@ -269,7 +269,7 @@ public static class CertificateUtil
     {
       // A missing extension leaves a null sequence whose Count throws, so the result is null
       // rather than an empty list. One entry that fails to convert also nulls the whole list.
-      Asn1Sequence asn1Sequence = (Asn1Sequence) CertificateUtil.GetExtensionValue(certificate, "2.5.29.17");
+      Asn1Sequence asn1Sequence = (Asn1Sequence) CertificateUtil.GetExtensionValue(certificate, X509Extensions.SubjectAlternativeName.Id);
       for (int index = 0; index < asn1Sequence.Count; ++index)
       {
         Asn1Object names = asn1Sequence[index].ToAsn1Object();
@@ -280,7 +280,7 @@ public static class CertificateUtil
     }
     catch
     {
-      return (List<string>) null;
+      return null;
     }
     return san;
   }
@@ -294,17 +294,17 @@ public static class CertificateUtil
       // gives null, so callers cannot tell the two apart.
       byte[] octets = cert.GetExtensionValue(new DerObjectIdentifier(oid))?.GetDerEncoded();
       if (octets == null)
-        return (Asn1Object) null;
+        return null;
       MemoryStream outerStream = new MemoryStream(octets);
-      Asn1InputStream outerInput = new Asn1InputStream((Stream) outerStream);
-      Asn1OctetString instance = (Asn1OctetString) outerInput.ReadObject();
-      MemoryStream innerStream = new MemoryStream(instance.GetOctets());
-      Asn1InputStream innerInput = new Asn1InputStream((Stream) innerStream);
+      Asn1InputStream outerInput = new Asn1InputStream(outerStream);
+      Asn1OctetString extensionOctets = (Asn1OctetString) outerInput.ReadObject();
+      MemoryStream innerStream = new MemoryStream(extensionOctets.GetOctets());
+      Asn1InputStream innerInput = new Asn1InputStream(innerStream);
       return innerInput.ReadObject();
     }
     catch
     {
-      return (Asn1Object) null;
+      return null;
     }
   }
 
@@ -326,12 +326,12 @@ public static class CertificateUtil
       byte[] octets = cert.GetExtensionValue(X509Extensions.CertificatePolicies)?.GetOctets();
       if (octets == null)
         return string.Empty;
-      Asn1Sequence asn1Sequence = (Asn1Sequence) new Asn1InputStream((Stream) new MemoryStream(octets)).ReadObject();
+      Asn1Sequence asn1Sequence = (Asn1Sequence) new Asn1InputStream(new MemoryStream(octets)).ReadObject();
       if (asn1Sequence.Count <= certificatePolicyPos)
         return string.Empty;
       // Each element is wrapped as a single PolicyInformation, so the inner array always has
       // length 1 and any policyIdentifierPos other than 0 returns empty.
-      CertificatePolicies certificatePolicies = new CertificatePolicies(PolicyInformation.GetInstance((object) asn1Sequence[certificatePolicyPos]));
+      CertificatePolicies certificatePolicies = new CertificatePolicies(PolicyInformation.GetInstance(asn1Sequence[certificatePolicyPos]));
       return certificatePolicies.GetPolicyInformation().Length <= policyIdentifierPos ? string.Empty : certificatePolicies.GetPolicyInformation()[policyIdentifierPos].PolicyIdentifier.Id;
     }
     catch (Exception ex)
@@ -343,14 +343,14 @@ public static class CertificateUtil
   public static int GetBraneNorLevel(X509Certificate cert, out CertAlgType certAlgType)
   {
     certAlgType = CertAlgType.Unknown;
-    string[] rsaPolicyIds = new string[4]
+    string[] rsaPolicyIds = new string[]
     {
       "1.3.6.1.4.1.50775.11",
       "1.3.6.1.4.1.50775.12",
       "1.3.6.1.4.1.50775.13",
       "1.3.6.1.4.1.50775.14"
     };
-    string[] sm2PolicyIds = new string[4]
+    string[] sm2PolicyIds = new string[]
     {
       "1.2.156.150570.11",
       "1.2.156.150570.12",
@@ -371,12 +371,12 @@ public static class CertificateUtil
       byte[] octets = extensionValue.GetOctets();
       if (octets == null)
         return 1;
-      Asn1Sequence asn1Sequence = (Asn1Sequence) new Asn1InputStream((Stream) new MemoryStream(octets)).ReadObject();
+      Asn1Sequence asn1Sequence = (Asn1Sequence) new Asn1InputStream(new MemoryStream(octets)).ReadObject();
       if (asn1Sequence.Count == 0)
         return 1;
-      foreach (object obj in (IEnumerable) asn1Sequence)
+      foreach (object policy in asn1Sequence)
       {
-        CertificatePolicies certificatePolicies = new CertificatePolicies(PolicyInformation.GetInstance(obj));
+        CertificatePolicies certificatePolicies = new CertificatePolicies(PolicyInformation.GetInstance(policy));
         if (certificatePolicies.GetPolicyInformation().Length != 0)
         {
           foreach (PolicyInformation policyInformation in certificatePolicies.GetPolicyInformation())
@@ -384,7 +384,7 @@ public static class CertificateUtil
             string id = policyInformation.PolicyIdentifier.Id;
             // The first listed policy that matches wins, in extension order. The last two digits
             // 11 to 14 map to levels 1 to 4, and the OID branch sets the algorithm family.
-            if (((IEnumerable<string>) rsaPolicyIds).Contains<string>(id) || ((IEnumerable<string>) sm2PolicyIds).Contains<string>(id))
+            if (rsaPolicyIds.Contains(id) || sm2PolicyIds.Contains(id))
             {
               int braneNorLevel = 1;
               switch (id)
@@ -441,7 +441,7 @@ public static class CertificateUtil
 
   public static int GetSSLLevel(X509Certificate cert)
   {
-    string[] strArray = new string[4]
+    string[] sslPolicyIds = new string[]
     {
       "2.23.140.1.2.1",
       "2.23.140.1.2.3",
@@ -453,18 +453,18 @@ public static class CertificateUtil
       byte[] octets = cert.GetExtensionValue(X509Extensions.CertificatePolicies)?.GetOctets();
       if (octets == null)
         return -1;
-      Asn1Sequence asn1Sequence = (Asn1Sequence) new Asn1InputStream((Stream) new MemoryStream(octets)).ReadObject();
+      Asn1Sequence asn1Sequence = (Asn1Sequence) new Asn1InputStream(new MemoryStream(octets)).ReadObject();
       if (asn1Sequence.Count == 0)
         return -1;
-      foreach (object obj in (IEnumerable) asn1Sequence)
+      foreach (object policy in asn1Sequence)
       {
-        CertificatePolicies certificatePolicies = new CertificatePolicies(PolicyInformation.GetInstance(obj));
+        CertificatePolicies certificatePolicies = new CertificatePolicies(PolicyInformation.GetInstance(policy));
         if (certificatePolicies.GetPolicyInformation().Length != 0)
         {
           foreach (PolicyInformation policyInformation in certificatePolicies.GetPolicyInformation())
           {
             string id = policyInformation.PolicyIdentifier.Id;
-            if (((IEnumerable<string>) strArray).Contains<string>(id))
+            if (sslPolicyIds.Contains(id))
             {
               int sslLevel = -1;
               // Domain, individual, organization and extended validation map to 1, 2, 3 and 4; -1
@@ -513,12 +513,11 @@ public static class CertificateUtil
     IList valueList = cert.CertificateStructure.Subject.GetValueList();
     for (int index = 0; index < oidList.Count; ++index)
     {
-      new DerObjectIdentifier(oidList[index].ToString());
       bool flag = false;
       IDictionaryEnumerator enumerator = X509Name.DefaultLookup.GetEnumerator();
       try
       {
-        while (((IEnumerator) enumerator).MoveNext())
+        while (enumerator.MoveNext())
         {
           DictionaryEntry current = (DictionaryEntry) enumerator.Current;
           string key = current.Key.ToString();
@@ -558,12 +557,11 @@ public static class CertificateUtil
       IList valueList = cert.CertificateStructure.Issuer.GetValueList();
       for (int index = 0; index < oidList.Count; ++index)
       {
-        new DerObjectIdentifier(oidList[index].ToString());
-        bool flag = false;
+          bool flag = false;
         IDictionaryEnumerator enumerator = X509Name.DefaultLookup.GetEnumerator();
         try
         {
-          while (((IEnumerator) enumerator).MoveNext())
+          while (enumerator.MoveNext())
           {
             DictionaryEntry current = (DictionaryEntry) enumerator.Current;
             string key = current.Key.ToString();
@@ -590,7 +588,7 @@ public static class CertificateUtil
     }
     catch
     {
-      return (Dictionary<string, string>) null;
+      return null;
     }
   }
 
@@ -616,11 +614,11 @@ public static class CertificateUtil
     X509KeyUsageFlags encryptionFlag = X509KeyUsageFlags.KeyEncipherment;
     // Only digitalSignature and keyEncipherment count, so a key with nonRepudiation alone maps to
     // None.
-    if (keyUsageFlags.HashFlag((System.Enum) signatureFlag) && keyUsageFlags.HashFlag((System.Enum) encryptionFlag))
+    if (keyUsageFlags.HasAnyFlag(signatureFlag) && keyUsageFlags.HasAnyFlag(encryptionFlag))
       certificateUsableType = CertUsableType.SignatureAndEncryption;
-    else if (keyUsageFlags.HashFlag((System.Enum) signatureFlag))
+    else if (keyUsageFlags.HasAnyFlag(signatureFlag))
       certificateUsableType = CertUsableType.Signature;
-    else if (keyUsageFlags.HashFlag((System.Enum) encryptionFlag))
+    else if (keyUsageFlags.HasAnyFlag(encryptionFlag))
       certificateUsableType = CertUsableType.Encryption;
     return certificateUsableType;
   }
@@ -632,32 +630,32 @@ public static class CertificateUtil
     {
       // Indexes follow KeyUsage bit order, 0 digitalSignature to 8 decipherOnly, so the array must
       // hold at least nine entries.
-      if (usage[0])
+      if (usage[(int) X509KeyUsageBits.DigitalSignature])
         keyUsageFlags |= X509KeyUsageFlags.DigitalSignature;
-      if (usage[1])
+      if (usage[(int) X509KeyUsageBits.NonRepudiation])
         keyUsageFlags |= X509KeyUsageFlags.NonRepudiation;
-      if (usage[2])
+      if (usage[(int) X509KeyUsageBits.KeyEncipherment])
         keyUsageFlags |= X509KeyUsageFlags.KeyEncipherment;
-      if (usage[3])
+      if (usage[(int) X509KeyUsageBits.DataEncipherment])
         keyUsageFlags |= X509KeyUsageFlags.DataEncipherment;
-      if (usage[4])
+      if (usage[(int) X509KeyUsageBits.KeyAgreement])
         keyUsageFlags |= X509KeyUsageFlags.KeyAgreement;
-      if (usage[5])
+      if (usage[(int) X509KeyUsageBits.KeyCertSign])
         keyUsageFlags |= X509KeyUsageFlags.KeyCertSign;
-      if (usage[6])
+      if (usage[(int) X509KeyUsageBits.CrlSign])
         keyUsageFlags |= X509KeyUsageFlags.CrlSign;
-      if (usage[7])
+      if (usage[(int) X509KeyUsageBits.EncipherOnly])
         keyUsageFlags |= X509KeyUsageFlags.EncipherOnly;
-      if (usage[8])
+      if (usage[(int) X509KeyUsageBits.DecipherOnly])
         keyUsageFlags |= X509KeyUsageFlags.DecipherOnly;
     }
     return keyUsageFlags;
   }
 
-  private static bool HashFlag(this System.Enum input, System.Enum matchTo)
+  private static bool HasAnyFlag(this System.Enum input, System.Enum matchTo)
   {
     // True when any bit is shared, so a multi-bit matchTo means "any of", not "all of".
-    return ((uint) Convert.ToUInt32((object) input) & Convert.ToUInt32((object) matchTo)) > 0U;
+    return (Convert.ToUInt32(input) & Convert.ToUInt32(matchTo)) > 0U;
   }
 }
 }
