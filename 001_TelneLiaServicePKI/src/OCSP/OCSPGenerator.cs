@@ -22,11 +22,10 @@ namespace TelneLia.Service.PKI.OCSP
             try
             {
                 OcspReq req = new OcspReq(ocspRequest);
-                Req[] requestArray = req.GetRequestList();
                 List<CertificateID> ids = new List<CertificateID>();
-                foreach (Req r in requestArray)
+                foreach (Req request in req.GetRequestList())
                 {
-                    ids.Add(r.GetCertID());
+                    ids.Add(request.GetCertID());
                 }
                 return ids;
             }
@@ -51,7 +50,7 @@ namespace TelneLia.Service.PKI.OCSP
                     new Asn1TelneLiaSignatureFactory(signTypeOid, signDelegate, parameters, null),
                     new X509Certificate[] { signer }, DateTime.Now);
                 OCSPRespGenerator ocspRespGenerator = new OCSPRespGenerator();
-                return ocspRespGenerator.Generate((int)OCSPRespGenerator.Successful, basicOcspResp);
+                return ocspRespGenerator.Generate(OCSPRespGenerator.Successful, basicOcspResp);
             }
             catch (Exception ex)
             {

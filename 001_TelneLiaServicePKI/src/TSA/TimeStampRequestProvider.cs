@@ -49,15 +49,15 @@ namespace TelneLia.Service.PKI.TSA
                 }
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
-                    byte[] bytes = new byte[1024];
-                    int bytesRequest = 0;
-                    while ((bytesRequest = responseStream.Read(bytes, 0, bytes.Length)) > 0)
+                    byte[] buffer = new byte[1024];
+                    int bytesRead = 0;
+                    while ((bytesRead = responseStream.Read(buffer, 0, buffer.Length)) > 0)
                     {
-                        memoryStream.Write(bytes, 0, bytesRequest);
+                        memoryStream.Write(buffer, 0, bytesRead);
                     }
-                    TimeStampResponse ocspResponse =
+                    TimeStampResponse timeStampResponse =
                     new TimeStampResponse(memoryStream.ToArray());
-                    return ocspResponse.GetEncoded();
+                    return timeStampResponse.GetEncoded();
                 }
             }
             catch (Exception ex)
@@ -77,8 +77,7 @@ namespace TelneLia.Service.PKI.TSA
                 TimeStampRequestGenerator requestGenerator = new TimeStampRequestGenerator();
                 requestGenerator.SetCertReq(isNeedCertificateChain);
                 BigInteger nonce = BigInteger.ValueOf(DateTime.Now.Ticks + Environment.TickCount);
-                byte[] requestBytes = requestGenerator.Generate(alg, messageImprint, nonce).GetEncoded();
-                return requestBytes;
+                return requestGenerator.Generate(alg, messageImprint, nonce).GetEncoded();
             }
             catch (Exception ex)
             {
@@ -97,8 +96,7 @@ namespace TelneLia.Service.PKI.TSA
                 TimeStampRequestGenerator requestGenerator = new TimeStampRequestGenerator();
                 requestGenerator.SetCertReq(isNeedCertificateChain);
                 BigInteger nonce = BigInteger.ValueOf(DateTime.Now.Ticks + Environment.TickCount);
-                byte[] requestBytes = requestGenerator.Generate(alg, messageImprint, nonce).GetEncoded();
-                return requestBytes;
+                return requestGenerator.Generate(alg, messageImprint, nonce).GetEncoded();
             }
             catch (Exception ex)
             {

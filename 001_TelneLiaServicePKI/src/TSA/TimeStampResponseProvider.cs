@@ -25,7 +25,6 @@ namespace TelneLia.Service.PKI.TSA
         private AsymmetricKeyParameter key;
         private X509Certificate certificate;
         private string externalMessage;
-        private Action<string> checkPermission;
 
         /// <summary>
         /// timestammp 
@@ -75,7 +74,6 @@ namespace TelneLia.Service.PKI.TSA
                 this.key = key;
                 this.certificate = certificate;
                 this.externalMessage = externalMessage;
-                this.checkPermission = checkPermission;
             }
             catch (Exception ex)
             {
@@ -89,15 +87,14 @@ namespace TelneLia.Service.PKI.TSA
         /// </summary>
         public byte[] Rfc3161()
         {
-            DateTime now = DateTime.Now;
             //返回时间戳的时间
-            DateTime utcNow = now.ToUniversalTime();
+            DateTime utcNow = DateTime.UtcNow;
             Information.GenTime = utcNow;
             //生成时间戳
-            byte[] bytes = new byte[16];
-            new SecureRandom().NextBytes(bytes);
+            byte[] serialBytes = new byte[16];
+            new SecureRandom().NextBytes(serialBytes);
 
-            BigInteger serialNumber = new BigInteger(1, bytes);
+            BigInteger serialNumber = new BigInteger(1, serialBytes);
             Information.ResponseSerialNumber = Hex.ToHexString(serialNumber.ToByteArray());
 
             TimeStampRequest timeStampRequest = new TimeStampRequest(request);
@@ -112,19 +109,19 @@ namespace TelneLia.Service.PKI.TSA
             TimeStampResponseGenerator tokenResponseGenerator = new TimeStampResponseGenerator(tokenGenerator, TspAlgorithms.Allowed);
             if (!string.IsNullOrEmpty(externalMessage))
             {
-                var tr1 = tokenResponseGenerator.GenerateFailResponse(
+                var failResponse = tokenResponseGenerator.GenerateFailResponse(
                 PkiStatus.Rejection, PkiFailureInfo.NotAuthorized, externalMessage);
 
                 Information.IsSucess = false;
 
-                return tr1.GetEncoded();
+                return failResponse.GetEncoded();
             }
 
-            var tr = tokenResponseGenerator.Generate(timeStampRequest, serialNumber, utcNow);
-            tr.Validate(timeStampRequest);
-            Information.IsSucess = tr.TimeStampToken != null;
+            var response = tokenResponseGenerator.Generate(timeStampRequest, serialNumber, utcNow);
+            response.Validate(timeStampRequest);
+            Information.IsSucess = response.TimeStampToken != null;
 
-            return tr.GetEncoded();
+            return response.GetEncoded();
         }
     }
 }

@@ -35,14 +35,14 @@ namespace TelneLia.Service.PKI.TSA
                     return false;
                 }
 
-                ///获取时间戳的证书，包含签名证书
-                var col = tst.GetCertificates("Collection").GetMatches(tst.SignerID);
+                //获取时间戳的证书，包含签名证书
+                var signerCerts = tst.GetCertificates("Collection").GetMatches(tst.SignerID);
                 X509Certificate cert = null;
-                foreach (X509Certificate c in col)
+                foreach (X509Certificate signerCert in signerCerts)
                 {
-                    if (c != null)
+                    if (signerCert != null)
                     {
-                        cert = c;
+                        cert = signerCert;
                         break;
                     }
                 }
@@ -58,8 +58,7 @@ namespace TelneLia.Service.PKI.TSA
                 }
                 //验证数据完整性
                 tst.Validate(cert);
-                var tstInfo = tst.TimeStampInfo;
-                time = tstInfo.GenTime.ToLocalTime();
+                time = tst.TimeStampInfo.GenTime.ToLocalTime();
                 tsaCert = cert;
                 return true;
             }
@@ -74,10 +73,9 @@ namespace TelneLia.Service.PKI.TSA
         public static bool ValidateTimestampToken(TimeStampToken tsr, out DateTime? time, ref X509Certificate tsaCert)
         {
             time = DateTime.MinValue;
-            DateTime temp = DateTime.MinValue;
-            if (ValidateTimestampToken(tsr, out temp, ref tsaCert))
+            if (ValidateTimestampToken(tsr, out DateTime genTime, ref tsaCert))
             {
-                time = temp;
+                time = genTime;
                 return true;
             }
 
@@ -96,7 +94,7 @@ namespace TelneLia.Service.PKI.TSA
         {
             try
             {
-                byte[] req = null;
+                byte[] imprint = null;
                 TimeStampRequest timeStampRequest = null;
                 if (!string.IsNullOrEmpty(hash))
                 {
@@ -104,7 +102,7 @@ namespace TelneLia.Service.PKI.TSA
                     {
                         if (new HexEncoder().DecodeString(hash, ms) > 0)
                         {
-                            req = ms.ToArray();
+                            imprint = ms.ToArray();
                         }
                     }
 
@@ -114,7 +112,7 @@ namespace TelneLia.Service.PKI.TSA
                     try
                     {
                         timeStampRequest = new TimeStampRequest(request);
-                        req = timeStampRequest.GetMessageImprintDigest();
+                        imprint = timeStampRequest.GetMessageImprintDigest();
                     }
                     catch
                     {
@@ -143,13 +141,13 @@ namespace TelneLia.Service.PKI.TSA
                     return false;
                 }
                 //2 验证哈希值的长度和响应包请求包中的哈希值是否一致
-                if (req.Length != 20 && req.Length != 32)
+                if (imprint.Length != 20 && imprint.Length != 32)
                 {
                     status = 3;
                     return false;
                 }
 
-                if (!BytesEqual(req, token.TimeStampInfo.GetMessageImprintDigest()))
+                if (!BytesEqual(imprint, token.TimeStampInfo.GetMessageImprintDigest()))
                 {
                     status = 5;
                     return false;
@@ -162,13 +160,13 @@ namespace TelneLia.Service.PKI.TSA
                     return false;
                 }
 
-                var cols = verifyers.GetMatches(token.SignerID);
+                var signerCerts = verifyers.GetMatches(token.SignerID);
                 X509Certificate certificate = null;
-                foreach (X509Certificate c in cols)
+                foreach (X509Certificate signerCert in signerCerts)
                 {
-                    if (c != null)
+                    if (signerCert != null)
                     {
-                        certificate = c;
+                        certificate = signerCert;
                         break;
                     }
                 }

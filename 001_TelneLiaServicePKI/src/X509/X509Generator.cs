@@ -141,7 +141,7 @@ namespace TelneLia.Service.PKI.X509
             }
             foreach (string san in SANs)
             {
-                int type = Parameters.CSAN.Type == SANType.Domain ? 2 : Parameters.CSAN.Type == SANType.Email ? 1 : 7;
+                int type = Parameters.CSAN.Type == SANType.Domain ? GeneralName.DnsName : Parameters.CSAN.Type == SANType.Email ? GeneralName.Rfc822Name : GeneralName.IPAddress;
                 generalNames.Add(new GeneralName(type, san));
             }
             return generalNames.ToArray();

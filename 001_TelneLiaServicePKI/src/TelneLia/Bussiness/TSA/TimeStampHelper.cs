@@ -19,7 +19,7 @@ namespace TelneLia.Bussiness.TSA
 
         private static System.Collections.Concurrent.ConcurrentDictionary<string, X509Certificate> TsaCertificateCache = new System.Collections.Concurrent.ConcurrentDictionary<string, X509Certificate>();
 
-        static X509Certificate rfcCertificate = (X509Certificate)TelneLia.Service.PKI.PKIHelper.PemReader("-----BEGIN CERTIFICATE-----\r\nMIIEjzCCA3egAwIBAgIQR88yUNWHl9dio3xNIJ+44TANBgkqhkiG9w0BAQsFADBT\r\nMQswCQYDVQQGEwJDTjEjMCEGA1UECgwaTWVTaW5jZSBUZWNobm9sb2d5IExpbWl0\r\nZWQxHzAdBgNVBAMMFk1lU2luY2UgVFNBIFNpZ25pbmcgQ0EwHhcNMTgwNTE1MDUy\r\nODM4WhcNMjYwNTE1MDUyODM4WjBZMQswCQYDVQQGEwJDTjEjMCEGA1UECgwaTWVT\r\naW5jZSBUZWNobm9sb2d5IExpbWl0ZWQxJTAjBgNVBAMMHE1lU2luY2UgVGltZSBT\r\ndGFtcGluZyBTaWduZXIwggEiMA0GCSqGSIb3DQEBAQUAA4IBDwAwggEKAoIBAQDH\r\nSEWwoUkfccZXY5aZMB3/UYsjrGqNiDLhHlf259fMoQ+ue3lisdPcSuGNHfulxhxx\r\nEOqkssTyrR6kATKDLUX/q+F6VApNalNUpqD62BV7J1but4usFMrHeMkFQtjpA3zN\r\nQAnOeUG8xYvUBstDigYv0YF5wINsV82xcOIjHdXnf1b09LaAk3hV8FkkoFr539sz\r\nBUbDqXszhj9UBa+OWmky3J7DVpflfnkJ2sstmK8zJVc29K9sFerp4CvzCEoaCSYB\r\n2S3FFXkkLEjQj5mnh8pfjq6FmRENnr5SIBLw8dUttEamRUd8i+xiBxUK+RyEpOMo\r\nlSC/rG6JL3HaecsjIYLBAgMBAAGjggFXMIIBUzAOBgNVHQ8BAf8EBAMCB4AwFgYD\r\nVR0lAQH/BAwwCgYIKwYBBQUHAwgwCQYDVR0TBAIwADAdBgNVHQ4EFgQU0zbNcT8N\r\nw/BihCMwFkdZxX/nGJ4wHwYDVR0jBBgwFoAUT7+A/7/M8T6kyim/Q6RvEzebZJ4w\r\nYgYIKwYBBQUHAQEEVjBUMCMGCCsGAQUFBzABhhdodHRwOi8vb2NzcC5tZXNpbmNl\r\nLmNvbTAtBggrBgEFBQcwAoYhaHR0cDovL2FpYS5tZXNpbmNlLmNvbS9tcy10c2Eu\r\nY2VyMDIGA1UdHwQrMCkwJ6AloCOGIWh0dHA6Ly9jcmwubWVzaW5jZS5jb20vbXMt\r\ndHNhLmNybDBGBgNVHSAEPzA9MDsGCysGAQQBg4xXAwQDMCwwKgYIKwYBBQUHAgEW\r\nHmh0dHA6Ly93d3cubWVzaW5jZS5jb20vcG9saWN5LzANBgkqhkiG9w0BAQsFAAOC\r\nAQEANSh85+Oc+RBC1WY5Te4kNgRlQDYivdtIuJkaFqgbbS0khav9GCVBC4gGgAxS\r\nEORZwqbb0mXoW7AUgR7LhsEVT5ZMpFJJh36XTrfMTnjnhoyDBQQLqCGA0Oy9OPjQ\r\nH7+aGeSTVp7/AzjbX5bHOBO893ym3lpWYg2zuDkXfZ6dvblqVDpjSHDfN9bI9oHn\r\n7KVg0jIAeuKGTde9DkNOLzly0ZoZWNqQjcCeebxUbbqty5+wjU5qaYk/a57R+iCP\r\nLEzEvjmLF11cQjRXfUFeoeGTn5eoS0wt5OyfcUZYy5L+e6W72zEUinVr6UjN+cr1\r\nFPdUEoCLBwYmsAiLnualdI1WTg==\r\n-----END CERTIFICATE-----");
+        static X509Certificate rsaCertificate = (X509Certificate)TelneLia.Service.PKI.PKIHelper.PemReader("-----BEGIN CERTIFICATE-----\r\nMIIEjzCCA3egAwIBAgIQR88yUNWHl9dio3xNIJ+44TANBgkqhkiG9w0BAQsFADBT\r\nMQswCQYDVQQGEwJDTjEjMCEGA1UECgwaTWVTaW5jZSBUZWNobm9sb2d5IExpbWl0\r\nZWQxHzAdBgNVBAMMFk1lU2luY2UgVFNBIFNpZ25pbmcgQ0EwHhcNMTgwNTE1MDUy\r\nODM4WhcNMjYwNTE1MDUyODM4WjBZMQswCQYDVQQGEwJDTjEjMCEGA1UECgwaTWVT\r\naW5jZSBUZWNobm9sb2d5IExpbWl0ZWQxJTAjBgNVBAMMHE1lU2luY2UgVGltZSBT\r\ndGFtcGluZyBTaWduZXIwggEiMA0GCSqGSIb3DQEBAQUAA4IBDwAwggEKAoIBAQDH\r\nSEWwoUkfccZXY5aZMB3/UYsjrGqNiDLhHlf259fMoQ+ue3lisdPcSuGNHfulxhxx\r\nEOqkssTyrR6kATKDLUX/q+F6VApNalNUpqD62BV7J1but4usFMrHeMkFQtjpA3zN\r\nQAnOeUG8xYvUBstDigYv0YF5wINsV82xcOIjHdXnf1b09LaAk3hV8FkkoFr539sz\r\nBUbDqXszhj9UBa+OWmky3J7DVpflfnkJ2sstmK8zJVc29K9sFerp4CvzCEoaCSYB\r\n2S3FFXkkLEjQj5mnh8pfjq6FmRENnr5SIBLw8dUttEamRUd8i+xiBxUK+RyEpOMo\r\nlSC/rG6JL3HaecsjIYLBAgMBAAGjggFXMIIBUzAOBgNVHQ8BAf8EBAMCB4AwFgYD\r\nVR0lAQH/BAwwCgYIKwYBBQUHAwgwCQYDVR0TBAIwADAdBgNVHQ4EFgQU0zbNcT8N\r\nw/BihCMwFkdZxX/nGJ4wHwYDVR0jBBgwFoAUT7+A/7/M8T6kyim/Q6RvEzebZJ4w\r\nYgYIKwYBBQUHAQEEVjBUMCMGCCsGAQUFBzABhhdodHRwOi8vb2NzcC5tZXNpbmNl\r\nLmNvbTAtBggrBgEFBQcwAoYhaHR0cDovL2FpYS5tZXNpbmNlLmNvbS9tcy10c2Eu\r\nY2VyMDIGA1UdHwQrMCkwJ6AloCOGIWh0dHA6Ly9jcmwubWVzaW5jZS5jb20vbXMt\r\ndHNhLmNybDBGBgNVHSAEPzA9MDsGCysGAQQBg4xXAwQDMCwwKgYIKwYBBQUHAgEW\r\nHmh0dHA6Ly93d3cubWVzaW5jZS5jb20vcG9saWN5LzANBgkqhkiG9w0BAQsFAAOC\r\nAQEANSh85+Oc+RBC1WY5Te4kNgRlQDYivdtIuJkaFqgbbS0khav9GCVBC4gGgAxS\r\nEORZwqbb0mXoW7AUgR7LhsEVT5ZMpFJJh36XTrfMTnjnhoyDBQQLqCGA0Oy9OPjQ\r\nH7+aGeSTVp7/AzjbX5bHOBO893ym3lpWYg2zuDkXfZ6dvblqVDpjSHDfN9bI9oHn\r\n7KVg0jIAeuKGTde9DkNOLzly0ZoZWNqQjcCeebxUbbqty5+wjU5qaYk/a57R+iCP\r\nLEzEvjmLF11cQjRXfUFeoeGTn5eoS0wt5OyfcUZYy5L+e6W72zEUinVr6UjN+cr1\r\nFPdUEoCLBwYmsAiLnualdI1WTg==\r\n-----END CERTIFICATE-----");
         static X509Certificate sm2Certificate = (X509Certificate)TelneLia.Service.PKI.PKIHelper.PemReader("-----BEGIN CERTIFICATE-----\r\nMIIDDzCCAregAwIBAgIRAI10U5if1+yQ+4Jjz3DijxIwCgYIKoEcz1UBg3UwVzEL\r\nMAkGA1UEBhMCQ04xIzAhBgNVBAoMGk1lU2luY2UgVGVjaG5vbG9neSBMaW1pdGVk\r\nMSMwIQYDVQQDDBpNZVNpbmNlIFRTQSBTaWduaW5nIENBIFNNMjAeFw0xOTA0MDgw\r\nNjE4MThaFw0zMDA0MDgwNjE4MThaMFwxCzAJBgNVBAYTAkNOMSMwIQYDVQQKDBpN\r\nZVNpbmNlIFRlY2hub2xvZ3kgTGltaXRlZDEoMCYGA1UEAwwfTWVTaW5jZSBTTTIg\r\nVGltZXN0YW1waW5nIFNpZ25lcjBZMBMGByqGSM49AgEGCCqBHM9VAYItA0IABBRW\r\nn6PjRUbqTwSHUYJllRf3Hx6MtmTC7W5HmMAFVO68VNpB9VFaPMhgo7wK0dNB/CoB\r\nIh72m0C8i7s3fKuQRLmjggFdMIIBWTAfBgNVHSMEGDAWgBSoOM7iq1XglVuoNv+N\r\nHAF2PWpjJTAdBgNVHQ4EFgQUwl6Kgzu7F/t6EnJPvIH3kbhkL+owNgYDVR0fBC8w\r\nLTAroCmgJ4YlaHR0cDovL2NybC5tZXNpbmNlLmNvbS9tcy1zbTItdHNhLmNybDBm\r\nBggrBgEFBQcBAQRaMFgwIwYIKwYBBQUHMAGGF2h0dHA6Ly9vY3NwLm1lc2luY2Uu\r\nY29tMDEGCCsGAQUFBzAChiVodHRwOi8vYWlhLm1lc2luY2UuY29tL21zLXNtMi10\r\nc2EuY2VyMEQGA1UdIAQ9MDswOQYJKoEciZgqCAQDMCwwKgYIKwYBBQUHAgEWHmh0\r\ndHA6Ly93d3cubWVzaW5jZS5jb20vcG9saWN5LzAMBgNVHRMBAf8EAjAAMA4GA1Ud\r\nDwEB/wQEAwIHgDATBgNVHSUEDDAKBggrBgEFBQcDCDAKBggqgRzPVQGDdQNGADBD\r\nAh840OzvCqhwD2Pg0Gnu+8PA05zJZN9fm6zl2NB6+sjwAiBcwflobS0w4E0Vhe7T\r\nuSJz+5nrV2c63mU0978rBHQeMQ==\r\n-----END CERTIFICATE-----");
 
         public static byte[] GenerateTimeStampToken(byte[] requestByte, string tasUrl)
@@ -40,26 +40,25 @@ namespace TelneLia.Bussiness.TSA
 
                 requestByte = timeStampRequest.GetEncoded();
 
-                var kk = TelneLia.Service.PKI.WebRequster.Post(tasUrl, requestByte, TelneLia.Service.PKI.WebRequster.TIMESTAMP_REQUEST, "", "", 5000);
-                if (kk == null)
+                var responseStream = WebRequster.Post(tasUrl, requestByte, WebRequster.TIMESTAMP_REQUEST, "", "", 5000);
+                if (responseStream == null)
                 {
                     return null;
                 }
 
-                System.IO.MemoryStream tempOutput = new System.IO.MemoryStream();
-                byte[] tempStream = new byte[1024];
-                int tempSize = 0;
-                while ((tempSize = kk.Read(tempStream, 0, tempStream.Length)) > 0)
+                System.IO.MemoryStream responseBytes = new System.IO.MemoryStream();
+                byte[] buffer = new byte[1024];
+                int bytesRead = 0;
+                while ((bytesRead = responseStream.Read(buffer, 0, buffer.Length)) > 0)
                 {
-                    tempOutput.Write(tempStream, 0, tempSize);
+                    responseBytes.Write(buffer, 0, bytesRead);
                 }
 
-                var timeStampResp = new TimeStampResponse(tempOutput.ToArray());
+                var timeStampResp = new TimeStampResponse(responseBytes.ToArray());
                 timeStampResp.Validate(timeStampRequest);
 
 
-                var timeStampToken2 = timeStampResp.TimeStampToken;
-                timeStampToken = timeStampToken2.GetEncoded();
+                timeStampToken = timeStampResp.TimeStampToken.GetEncoded();
 
             }
             catch (Exception ex)
@@ -79,18 +78,17 @@ namespace TelneLia.Bussiness.TSA
             {
                 var cms = new CmsSignedData(timeStampToken);
                 var tst = new TimeStampToken(cms);
-                X509Certificate cert1 = GetVerifyCertificate(Hex.ToHexString(((X509CertStoreSelector)tst.SignerID).SerialNumber.ToByteArray()));
-                if (cert1 == null)
+                X509Certificate signerCert = GetVerifyCertificate(Hex.ToHexString(tst.SignerID.SerialNumber.ToByteArray()));
+                if (signerCert == null)
                 {
                     return false;
                 }
                 else
                 {
-                    if (TelneLia.Service.PKI.Signer.VerifyPKCS7Signature(cms, cert1) == true)
+                    if (Signer.VerifyPKCS7Signature(cms, signerCert))
                     {
-                        TimeStampTokenInfo tstinfo = tst.TimeStampInfo;
-                        time = tstinfo.GenTime.ToLocalTime();
-                        tsaCert = cert1;
+                        time = tst.TimeStampInfo.GenTime.ToLocalTime();
+                        tsaCert = signerCert;
                         return true;
                     }
                     else
@@ -107,32 +105,30 @@ namespace TelneLia.Bussiness.TSA
         }
 
 
-        private static X509Certificate GetVerifyCertificate(string signerAndSeriaNumber)
+        private static X509Certificate GetVerifyCertificate(string signerSerialNumber)
         {
-            X509Certificate cert1 = null;
-
             try
             {
 
 
-                if (Hex.ToHexString(rfcCertificate.SerialNumber.ToByteArray()) == signerAndSeriaNumber)
+                if (Hex.ToHexString(rsaCertificate.SerialNumber.ToByteArray()) == signerSerialNumber)
                 {
-                    return rfcCertificate;
+                    return rsaCertificate;
                 }
 
-                if (Hex.ToHexString(sm2Certificate.SerialNumber.ToByteArray()) == signerAndSeriaNumber)
+                if (Hex.ToHexString(sm2Certificate.SerialNumber.ToByteArray()) == signerSerialNumber)
                 {
                     return sm2Certificate;
                 }
 
-                var url = TsaCertificateBaseUrl + signerAndSeriaNumber.ToUpperInvariant() + ".cer";
+                var url = TsaCertificateBaseUrl + signerSerialNumber.ToUpperInvariant() + ".cer";
 
                 if (TsaCertificateCache.ContainsKey(url))
                 {
                     return TsaCertificateCache[url];
                 }
 
-                var certByte = TelneLia.Service.PKI.WebRequster.Get(url,"","",3000);
+                var certByte = WebRequster.Get(url,"","",3000);
 
                 if (certByte == null)
                 {
@@ -159,9 +155,8 @@ namespace TelneLia.Bussiness.TSA
             }
             catch
             {
-                cert1 = null;
+                return null;
             }
-            return cert1;
         }
     }
 }

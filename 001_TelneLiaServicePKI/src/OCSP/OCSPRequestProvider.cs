@@ -32,10 +32,10 @@ namespace TelneLia.Service.PKI.OCSP
                 // Generate request
                 byte[] requestBytes = ocspReqGen.Generate().GetEncoded();
                 var stream = WebRequster.Post(ocspUrl, requestBytes, WebRequster.OCSP_REQUEST, "", "", 30000);
-                CertificateStatus cs = null;
-                if (CheckValid(stream, ref cs))
+                CertificateStatus status = null;
+                if (CheckValid(stream, ref status))
                 {
-                    return cs is RevokedStatus;
+                    return status is RevokedStatus;
                 }
 
                 return true;
@@ -81,7 +81,7 @@ namespace TelneLia.Service.PKI.OCSP
             {
                 return false;
             }
-            if (response.Status != 0)
+            if (response.Status != OcspRespStatus.Successful)
             {
                 return false;
             }
@@ -106,8 +106,7 @@ namespace TelneLia.Service.PKI.OCSP
                 return false;
             }
 
-            var directCerts = basicResponse.Responses;
-            foreach (var singleResp in directCerts)
+            foreach (var singleResp in basicResponse.Responses)
             {
                 if (!ValidateNextUpdate(singleResp))
                 {
@@ -163,10 +162,9 @@ namespace TelneLia.Service.PKI.OCSP
             return true;
         }
 
-        private bool ValidateResponseSignature(BasicOcspResp or, Org.BouncyCastle.Crypto.AsymmetricKeyParameter asymmetricKeyParameter)
+        private bool ValidateResponseSignature(BasicOcspResp response, Org.BouncyCastle.Crypto.AsymmetricKeyParameter signerKey)
         {
-            var valid = or.Verify(asymmetricKeyParameter);
-            if (!valid)
+            if (!response.Verify(signerKey))
             {
                 return false;
             }
@@ -186,7 +184,6 @@ namespace TelneLia.Service.PKI.OCSP
         {
             if (resp.NextUpdate != null)
             {
-                var nextUpdate = resp.NextUpdate.Value;
                 if (resp.NextUpdate.Value.Ticks <= DateTime.UtcNow.Ticks)
                 {
                     return false;// 证书将在 {0} 过期
@@ -208,13 +205,13 @@ namespace TelneLia.Service.PKI.OCSP
         private bool ValidateCertificateId(X509Certificate issuerCert, X509Certificate eeCert, CertificateID certificateId)
         {
 
-            var checkCerttificateID = new CertificateID(CertificateID.HashSha1, issuerCert, eeCert.SerialNumber);
-            if (!checkCerttificateID.SerialNumber.Equals(certificateId.SerialNumber))
+            var expectedCertificateId = new CertificateID(CertificateID.HashSha1, issuerCert, eeCert.SerialNumber);
+            if (!expectedCertificateId.SerialNumber.Equals(certificateId.SerialNumber))
             {
                 return false;
             }
 
-            if (!Arrays.AreEqual(checkCerttificateID.GetIssuerNameHash(), certificateId.GetIssuerNameHash()))
+            if (!Arrays.AreEqual(expectedCertificateId.GetIssuerNameHash(), certificateId.GetIssuerNameHash()))
             {
                 return false;
             }
