@@ -12,7 +12,7 @@ namespace CompiledAvaloniaXaml
         public static void PopulateRTabControlStyles(global::System.IServiceProvider prov, global::Avalonia.Styling.Styles rootInstance)
         {
             var context = new
-            XamlIlContext.Context<global::Avalonia.Styling.Styles>(prov, new object[] { XamlNamespaceInfo.Singleton }, "avares://PDFSignToolPro/Controls/RTabControl.axaml");
+            XamlIlContext.Context<global::Avalonia.Styling.Styles>(prov, new object[] { NamespaceInfoProvider.Singleton }, "avares://PDFSignToolPro/Controls/RTabControl.axaml");
             // Root and intermediate root are both the instance being filled, so resource lookups
             // made while building start from these styles.
             context.RootObject = rootInstance;

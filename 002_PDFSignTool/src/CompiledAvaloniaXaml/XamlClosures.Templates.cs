@@ -106,11 +106,11 @@ namespace CompiledAvaloniaXaml
     {
         public static object Build(IServiceProvider prov)
         {
-            var b = NewContext(prov, "avares://PDFSignToolPro/Controls/RTabControl.axaml");
-            b.IntermediateRoot = new DockPanel();
-            var root = Open(b, (DockPanel)b.IntermediateRoot);
+            var context = NewContext(prov, "avares://PDFSignToolPro/Controls/RTabControl.axaml");
+            context.IntermediateRoot = new DockPanel();
+            var root = Open(context, (DockPanel)context.IntermediateRoot);
 
-            var head = Open(b, new Grid());
+            var head = Open(context, new Grid());
             root.Children.Add(head);
             head.SetValue(DockPanel.DockProperty, Dock.Top, BindingPriority.Template);
             head.ColumnDefinitions = new ColumnDefinitions("*,Auto");
@@ -119,28 +119,28 @@ namespace CompiledAvaloniaXaml
             var items = new ItemsPresenter();
             ((ISupportInitialize)items).BeginInit();
             head.Children.Add(items);
-            RegisterName(b, items, "PART_ItemsPresenter");
+            RegisterName(context, items, "PART_ItemsPresenter");
             TemplateBind(items, ItemsPresenter.ItemsPanelProperty, ItemsControl.ItemsPanelProperty);
             ((ISupportInitialize)items).EndInit();
 
-            var logo = Open(b, new Image());
+            var logo = Open(context, new Image());
             head.Children.Add(logo);
             logo.SetValue(Grid.ColumnProperty, 1, BindingPriority.Template);
             logo.SetValue(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center, BindingPriority.Template);
             logo.SetValue(Layoutable.MaxHeightProperty, 40D, BindingPriority.Template);
             TemplateBind(logo, Image.SourceProperty, RTabControl.LogoImageProperty);
-            BindDynamicResource(b, logo, Layoutable.MarginProperty, "LogoMargin");
-            Close(b, logo);
-            Close(b, head);
+            BindDynamicResource(context, logo, Layoutable.MarginProperty, "LogoMargin");
+            Close(context, logo);
+            Close(context, head);
 
-            var content = Open(b, new Border());
+            var content = Open(context, new Border());
             root.Children.Add(content);
             TemplateBind(content, Border.BackgroundProperty, RTabControl.ContentBackgroundProperty);
             TemplateBind(content, Border.BorderBrushProperty, TemplatedControl.BorderBrushProperty);
             // The border is the control's BorderThickness times RatioThickness.
-            b.ProvideTargetProperty = Border.BorderThicknessProperty;
-            var converter = new StaticResourceExtension("RatioThicknessConverter").ProvideValue(b);
-            b.ProvideTargetProperty = null;
+            context.ProvideTargetProperty = Border.BorderThicknessProperty;
+            var converter = new StaticResourceExtension("RatioThicknessConverter").ProvideValue(context);
+            context.ProvideTargetProperty = null;
             content.Bind(Border.BorderThicknessProperty, new MultiBinding
             {
                 Converter = (Avalonia.Data.Converters.IMultiValueConverter)converter,
@@ -154,14 +154,14 @@ namespace CompiledAvaloniaXaml
             var host = new ContentPresenter();
             ((ISupportInitialize)host).BeginInit();
             content.Child = host;
-            RegisterName(b, host, "PART_SelectedContentHost");
+            RegisterName(context, host, "PART_SelectedContentHost");
             TemplateBind(host, ContentPresenter.ContentProperty, TabControl.SelectedContentProperty);
             TemplateBind(host, ContentPresenter.ContentTemplateProperty, TabControl.SelectedContentTemplateProperty);
             TemplateBind(host, Layoutable.MarginProperty, TemplatedControl.PaddingProperty);
             ((ISupportInitialize)host).EndInit();
-            Close(b, content);
+            Close(context, content);
 
-            Close(b, root);
+            Close(context, root);
             return root;
         }
     }
@@ -171,37 +171,37 @@ namespace CompiledAvaloniaXaml
     {
         public static object Build(IServiceProvider prov)
         {
-            var b = NewContext(prov, "avares://PDFSignToolPro/Controls/RTabControl.axaml");
-            b.IntermediateRoot = new Border();
-            var root = Open(b, (Border)b.IntermediateRoot);
-            RegisterName(b, root, "PART_LayoutRoot");
+            var context = NewContext(prov, "avares://PDFSignToolPro/Controls/RTabControl.axaml");
+            context.IntermediateRoot = new Border();
+            var root = Open(context, (Border)context.IntermediateRoot);
+            RegisterName(context, root, "PART_LayoutRoot");
             TemplateBind(root, Border.BackgroundProperty, TemplatedControl.BackgroundProperty);
             TemplateBind(root, Border.BorderBrushProperty, TemplatedControl.BorderBrushProperty);
             TemplateBind(root, Border.BorderThicknessProperty, TemplatedControl.BorderThicknessProperty);
             TemplateBind(root, Decorator.PaddingProperty, TemplatedControl.PaddingProperty);
 
-            var panel = Open(b, new Panel());
+            var panel = Open(context, new Panel());
             root.Child = panel;
 
             var header = new ContentPresenter();
             ((ISupportInitialize)header).BeginInit();
             panel.Children.Add(header);
-            RegisterName(b, header, "PART_ContentPresenter");
+            RegisterName(context, header, "PART_ContentPresenter");
             TemplateBind(header, ContentPresenter.ContentProperty, HeaderedContentControl.HeaderProperty);
             TemplateBind(header, ContentPresenter.ContentTemplateProperty, HeaderedContentControl.HeaderTemplateProperty);
             TemplateBind(header, Layoutable.HorizontalAlignmentProperty, ContentControl.HorizontalContentAlignmentProperty);
             TemplateBind(header, Layoutable.VerticalAlignmentProperty, ContentControl.VerticalContentAlignmentProperty);
             ((ISupportInitialize)header).EndInit();
 
-            var pipe = Open(b, new Border());
+            var pipe = Open(context, new Border());
             panel.Children.Add(pipe);
-            RegisterName(b, pipe, "PART_SelectedPipe");
-            BindDynamicResource(b, pipe, Border.BackgroundProperty, "TabItemHeaderSelectedPipeFill");
+            RegisterName(context, pipe, "PART_SelectedPipe");
+            BindDynamicResource(context, pipe, Border.BackgroundProperty, "TabItemHeaderSelectedPipeFill");
             TemplateBind(pipe, Visual.IsVisibleProperty, TabItem.IsSelectedProperty);
-            Close(b, pipe);
+            Close(context, pipe);
 
-            Close(b, panel);
-            Close(b, root);
+            Close(context, panel);
+            Close(context, root);
             return root;
         }
     }
@@ -211,24 +211,24 @@ namespace CompiledAvaloniaXaml
     {
         public static object Build(IServiceProvider prov)
         {
-            var b = NewContext(prov, "avares://PDFSignToolPro/Controls/RTextBox.axaml");
-            b.IntermediateRoot = new ItemsControl();
-            var root = Open(b, (ItemsControl)b.IntermediateRoot);
+            var context = NewContext(prov, "avares://PDFSignToolPro/Controls/RTextBox.axaml");
+            context.IntermediateRoot = new ItemsControl();
+            var root = Open(context, (ItemsControl)context.IntermediateRoot);
             root.Bind(ItemsControl.ItemsSourceProperty, new Binding());
             root.SetValue(TemplatedControl.FontSizeProperty, 12D, BindingPriority.Template);
-            BindDynamicResource(b, root, TemplatedControl.ForegroundProperty, "RedBtnFillBrush");
-            Close(b, root);
+            BindDynamicResource(context, root, TemplatedControl.ForegroundProperty, "RedBtnFillBrush");
+            Close(context, root);
             return root;
         }
     }
 
-    public partial class cq : XamlClosureBuilder
+    public partial class XamlClosures
     {
         /// <summary>RTextBox's styles: its look and XamlClosure_46 as its template.</summary>
         public static Styles BuildRTextBoxStyles(IServiceProvider prov)
         {
             var styles = new Styles();
-            var context = new Context(prov, new object[] { cq.cy.Singleton }, "avares://PDFSignToolPro/Controls/RTextBox.axaml");
+            var context = new Context(prov, new object[] { NamespaceInfoProvider.Singleton }, "avares://PDFSignToolPro/Controls/RTextBox.axaml");
             context.RootObject = styles;
             context.IntermediateRoot = styles;
             context.PushParent(styles);

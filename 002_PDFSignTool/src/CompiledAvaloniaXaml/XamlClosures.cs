@@ -33,7 +33,7 @@ namespace CompiledAvaloniaXaml
             {
                 // The context carries the service provider and the .axaml URI. Relative asset
                 // paths such as "/Assets/menu_s.png" are resolved against that URI.
-                var b = new Context(
+                var context = new Context(
                             prov,
                             new object[]{
                                 NamespaceInfoProvider.Singleton
@@ -44,30 +44,30 @@ namespace CompiledAvaloniaXaml
                 if (prov != null) {
                     var service = prov.GetService(typeof(IRootObjectProvider));
                     if (service != null) {
-                        b.RootObject = (Styles)((IRootObjectProvider)service).RootObject;
+                        context.RootObject = (Styles)((IRootObjectProvider)service).RootObject;
                     }
                 }
 
-                b.IntermediateRoot = new Border();
+                context.IntermediateRoot = new Border();
                 // The outer Border stays open until the end, so EndInit runs on it only after the
                 // whole subtree is attached.
-                var root = Open(b, (Border)b.IntermediateRoot);
+                var root = Open(context, (Border)context.IntermediateRoot);
                 TemplateBind(root, Border.BackgroundProperty, TemplatedControl.BackgroundProperty);
-                RegisterName(b, root, "Border");
+                RegisterName(context, root, "Border");
 
-                var layerManager = Open(b, new VisualLayerManager());
+                var layerManager = Open(context, new VisualLayerManager());
                 root.Child = layerManager;
 
                 // A zero padding at template priority keeps the head flush with the frame's
                 // border.
-                var frame = Open(b, new Border());
+                var frame = Open(context, new Border());
                 layerManager.Child = frame;
                 frame.SetValue(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Stretch, BindingPriority.Template);
                 TemplateBind(frame, Border.BorderBrushProperty, TemplatedControl.BorderBrushProperty);
                 TemplateBind(frame, Border.BorderThicknessProperty, TemplatedControl.BorderThicknessProperty);
                 frame.SetValue(Decorator.PaddingProperty, new Thickness(0D, 0D, 0D, 0D), BindingPriority.Template);
 
-                var layout = Open(b, new Grid());
+                var layout = Open(context, new Grid());
                 frame.Child = layout;
                 // Row 0 is Auto and sized by the head. Row 1 is Star and takes the rest for the
                 // content. The head takes no Grid.Row, so it lands in row 0.
@@ -78,16 +78,16 @@ namespace CompiledAvaloniaXaml
                 };
                 TemplateBind(layout, Panel.BackgroundProperty, PopupWindow.WindowHeadBrushProperty);
 
-                var head = Open(b, new Border());
+                var head = Open(context, new Border());
                 layout.Children.Add(head);
-                BindDynamicResource(b, head, Border.BorderBrushProperty, "GrayBrush");
-                RegisterName(b, head, "PART_Head");
+                BindDynamicResource(context, head, Border.BorderBrushProperty, "GrayBrush");
+                RegisterName(context, head, "PART_Head");
                 // Zero thickness means the GrayBrush border brush draws nothing unless a
                 // higher-priority value changes the thickness.
                 head.SetValue(Border.BorderThicknessProperty, new Thickness(0D, 0D, 0D, 0D), BindingPriority.Template);
                 TemplateBind(head, Layoutable.HeightProperty, PopupWindow.HeadHeightProperty);
 
-                var headGrid = Open(b, new Grid());
+                var headGrid = Open(context, new Grid());
                 head.Child = headGrid;
                 TemplateBind(headGrid, Panel.BackgroundProperty, PopupWindow.WindowHeadBrushProperty);
                 headGrid.SetValue(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center, BindingPriority.Template);
@@ -99,78 +99,78 @@ namespace CompiledAvaloniaXaml
                 AddColumn(headGrid, new GridLength(1D, GridUnitType.Star));
                 AddColumn(headGrid, new GridLength(0D, GridUnitType.Auto));
 
-                var icon = Open(b, new Image());
+                var icon = Open(context, new Image());
                 headGrid.Children.Add(icon);
-                RegisterName(b, icon, "icon");
+                RegisterName(context, icon, "icon");
                 TemplateBind(icon, Layoutable.HeightProperty, PopupWindow.IconHeightProperty);
                 TemplateBind(icon, Layoutable.WidthProperty, PopupWindow.IconWidthProperty);
                 // $parent[...] is resolved by searching up the visual tree at runtime. The icon's
                 // visibility comes from the nearest PopupWindow, but its image comes from the
                 // nearest Window.
-                BindReflection(b, icon, Visual.IsVisibleProperty, "$parent[controls:PopupWindow].ShowHeadImage");
-                BindReflection(b, icon, Image.SourceProperty, "$parent[Window].HeadImage");
+                BindReflection(context, icon, Visual.IsVisibleProperty, "$parent[controls:PopupWindow].ShowHeadImage");
+                BindReflection(context, icon, Image.SourceProperty, "$parent[Window].HeadImage");
                 icon.SetValue(Layoutable.MarginProperty, new Thickness(10D, 0D, 0D, 0D), BindingPriority.Template);
                 icon.SetValue(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center, BindingPriority.Template);
-                Close(b, icon);
+                Close(context, icon);
 
-                var title = Open(b, new TextBlock());
+                var title = Open(context, new TextBlock());
                 headGrid.Children.Add(title);
                 title.Classes.Add("HeaderTitle");
                 title.SetValue(Grid.ColumnProperty, 1, BindingPriority.Template);
-                BindReflection(b, title, TextBlock.TextProperty, "$parent[Window].Title");
-                Close(b, title);
+                BindReflection(context, title, TextBlock.TextProperty, "$parent[Window].Title");
+                Close(context, title);
 
-                var buttons = Open(b, new StackPanel());
+                var buttons = Open(context, new StackPanel());
                 headGrid.Children.Add(buttons);
                 buttons.SetValue(Grid.ColumnProperty, 3, BindingPriority.Template);
-                RegisterName(b, buttons, "gridBtns");
+                RegisterName(context, buttons, "gridBtns");
                 buttons.SetValue(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center, BindingPriority.Template);
                 buttons.SetValue(Layoutable.MarginProperty, new Thickness(0D, 0D, 20D, 0D), BindingPriority.Template);
                 buttons.SetValue(StackPanel.SpacingProperty, 5D, BindingPriority.Template);
                 buttons.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal, BindingPriority.Template);
 
-                var minButton = Open(b, new ImageButton());
+                var minButton = Open(context, new ImageButton());
                 buttons.Children.Add(minButton);
-                RegisterName(b, minButton, "btnMin");
-                SetImages(b, minButton, "/Assets/menu_s.png", "/Assets/menu_s_h.png");
+                RegisterName(context, minButton, "btnMin");
+                SetImages(context, minButton, "/Assets/menu_s.png", "/Assets/menu_s_h.png");
                 // These buttons start hidden at template priority, so a value set later from code
                 // overrides this one. They are named so code can find them in the name scope.
                 minButton.SetValue(Visual.IsVisibleProperty, false, BindingPriority.Template);
-                Close(b, minButton);
+                Close(context, minButton);
 
-                var maxGrid = Open(b, new Grid());
+                var maxGrid = Open(context, new Grid());
                 buttons.Children.Add(maxGrid);
-                RegisterName(b, maxGrid, "gridMax");
+                RegisterName(context, maxGrid, "gridMax");
                 maxGrid.SetValue(Visual.IsVisibleProperty, false, BindingPriority.Template);
 
-                var maxToMaxButton = Open(b, new ImageButton());
+                var maxToMaxButton = Open(context, new ImageButton());
                 maxGrid.Children.Add(maxToMaxButton);
-                RegisterName(b, maxToMaxButton, "btnMaxToMax");
-                SetImages(b, maxToMaxButton, "/Assets/menu_big.png", "/Assets/menu_big_h.png");
+                RegisterName(context, maxToMaxButton, "btnMaxToMax");
+                SetImages(context, maxToMaxButton, "/Assets/menu_big.png", "/Assets/menu_big_h.png");
                 maxToMaxButton.SetValue(Visual.IsVisibleProperty, false, BindingPriority.Template);
-                Close(b, maxToMaxButton);
+                Close(context, maxToMaxButton);
 
-                var maxToMinButton = Open(b, new ImageButton());
+                var maxToMinButton = Open(context, new ImageButton());
                 maxGrid.Children.Add(maxToMinButton);
-                RegisterName(b, maxToMinButton, "btnMaxToMin");
-                SetImages(b, maxToMinButton, "/Assets/menu_sm.png", "/Assets/menu_sm_h.png");
+                RegisterName(context, maxToMinButton, "btnMaxToMin");
+                SetImages(context, maxToMinButton, "/Assets/menu_sm.png", "/Assets/menu_sm_h.png");
                 maxToMinButton.SetValue(Visual.IsVisibleProperty, false, BindingPriority.Template);
-                Close(b, maxToMinButton);
+                Close(context, maxToMinButton);
 
-                Close(b, maxGrid);
+                Close(context, maxGrid);
 
-                var closeButton = Open(b, new ImageButton());
+                var closeButton = Open(context, new ImageButton());
                 buttons.Children.Add(closeButton);
-                RegisterName(b, closeButton, "btnClose");
+                RegisterName(context, closeButton, "btnClose");
                 // The close button is the only button with a command bound here. It is also the
                 // only one left visible by default.
-                BindReflection(b, closeButton, Button.CommandProperty, "$parent[controls:PopupWindow].CloseCommand");
-                SetImages(b, closeButton, "/Assets/menu_close.png", "/Assets/menu_close_h.png");
-                Close(b, closeButton);
+                BindReflection(context, closeButton, Button.CommandProperty, "$parent[controls:PopupWindow].CloseCommand");
+                SetImages(context, closeButton, "/Assets/menu_close.png", "/Assets/menu_close_h.png");
+                Close(context, closeButton);
 
-                Close(b, buttons);
-                Close(b, headGrid);
-                Close(b, head);
+                Close(context, buttons);
+                Close(context, headGrid);
+                Close(context, head);
 
                 // The presenter is not passed through Open, so it is never pushed as a parent. It
                 // has no child elements here, so the parent stack is unaffected. It still gets its
@@ -178,7 +178,7 @@ namespace CompiledAvaloniaXaml
                 var presenter = new ContentPresenter();
                 ((ISupportInitialize)presenter).BeginInit();
                 layout.Children.Add(presenter);
-                RegisterName(b, presenter, "PART_ContentPresenter");
+                RegisterName(context, presenter, "PART_ContentPresenter");
                 TemplateBind(presenter, ContentPresenter.ContentTemplateProperty, ContentControl.ContentTemplateProperty);
                 DynamicSetters_40.DynamicSetter_1(presenter, BindingPriority.Template, new TemplateBinding(ContentControl.ContentProperty).ProvideValue());
                 TemplateBind(presenter, Layoutable.MarginProperty, TemplatedControl.PaddingProperty);
@@ -190,10 +190,10 @@ namespace CompiledAvaloniaXaml
 
                 // These are closed innermost first, which is the reverse of the order they were
                 // opened.
-                Close(b, layout);
-                Close(b, frame);
-                Close(b, layerManager);
-                Close(b, root);
+                Close(context, layout);
+                Close(context, frame);
+                Close(context, layerManager);
+                Close(context, root);
                 return root;
             }
 

@@ -149,8 +149,7 @@ namespace CompiledAvaloniaXaml
     }
 
     /// <summary>
-    /// The xmlns prefixes the compiled templates use; "cq.cy" and "XamlNamespaceInfo" reach the
-    /// same provider.
+    /// The xmlns prefixes the compiled templates use.
     /// </summary>
     public class NamespaceInfoProvider : IAvaloniaXamlIlXmlNamespaceInfoProvider
     {
@@ -169,20 +168,8 @@ namespace CompiledAvaloniaXaml
             };
     }
 
-    public class XamlNamespaceInfo : NamespaceInfoProvider
-    {
-    }
-
-    public partial class cq
-    {
-        public class cy : NamespaceInfoProvider
-        {
-        }
-    }
-
     /// <summary>
-    /// Sets a presenter's Content from a value that may be a binding; "DynamicSetters_49" reaches
-    /// the same setter.
+    /// Sets a presenter's Content from a value that may be a binding.
     /// </summary>
     public class DynamicSetters_40
     {
@@ -197,10 +184,6 @@ namespace CompiledAvaloniaXaml
                 target.SetValue(ContentPresenter.ContentProperty, value, priority);
             }
         }
-    }
-
-    public class DynamicSetters_49 : DynamicSetters_40
-    {
     }
 }
 #pragma warning restore CS1591

@@ -23,7 +23,7 @@ public class App : Application
         AvaloniaXamlLoader.Load(this);
         // The compiled templates of RTabControl, RTextBox and PopupWindow.
         Styles.Add(CompiledAvaloniaXaml.__AvaloniaXamlIlPopulateTrampoline.BuildRTabControlStyles(null));
-        Styles.Add(CompiledAvaloniaXaml.cq.BuildRTextBoxStyles(null));
+        Styles.Add(CompiledAvaloniaXaml.XamlClosures.BuildRTextBoxStyles(null));
         Styles.Add(CompiledAvaloniaXaml.XamlClosures.BuildPopupWindowStyles(null));
     }
 

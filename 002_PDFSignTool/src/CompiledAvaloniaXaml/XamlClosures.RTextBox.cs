@@ -1,7 +1,7 @@
 namespace CompiledAvaloniaXaml
 {
 	[global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
-	public partial class cq
+	public partial class XamlClosures
 	{
 		partial class XamlClosure_46
 		{
@@ -16,7 +16,7 @@ namespace CompiledAvaloniaXaml
 				var global = new XamlIlContext.Context<global::Avalonia.Styling.Styles>(
 				prov, 
 				new object[] {
-					cq.cy.Singleton,
+					NamespaceInfoProvider.Singleton,
 				}
 				, "avares://PDFSignToolPro/Controls/RTextBox.axaml");
 				object parentServiceRoot;
@@ -94,7 +94,7 @@ namespace CompiledAvaloniaXaml
 				leftContentPresenter.SetValue(global::Avalonia.Controls.Grid.ColumnProperty, 0, global::Avalonia.Data.BindingPriority.Template);
 				leftContentPresenter.SetValue(global::Avalonia.Controls.Grid.ColumnSpanProperty, 1, global::Avalonia.Data.BindingPriority.Template);
 				// Forwards the control's InnerLeftContent to this presenter at Template priority.
-				DynamicSetters_49.DynamicSetter_1(leftContentPresenter, global::Avalonia.Data.BindingPriority.Template, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.TextBox.InnerLeftContentProperty).ProvideValue());
+				DynamicSetters_40.DynamicSetter_1(leftContentPresenter, global::Avalonia.Data.BindingPriority.Template, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.TextBox.InnerLeftContentProperty).ProvideValue());
 				((global::System.ComponentModel.ISupportInitialize)(leftContentPresenter)).EndInit();
 
 				var innerDockPanel = new global::Avalonia.Controls.DockPanel();
@@ -208,7 +208,7 @@ namespace CompiledAvaloniaXaml
 				grid.Children.Add(rightContentPresenter);
 				rightContentPresenter.SetValue(global::Avalonia.Controls.Grid.ColumnProperty, 2, global::Avalonia.Data.BindingPriority.Template);
 				rightContentPresenter.SetValue(global::Avalonia.Controls.Grid.ColumnSpanProperty, 1, global::Avalonia.Data.BindingPriority.Template);
-				DynamicSetters_49.DynamicSetter_1(rightContentPresenter, global::Avalonia.Data.BindingPriority.Template, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.TextBox.InnerRightContentProperty).ProvideValue());
+				DynamicSetters_40.DynamicSetter_1(rightContentPresenter, global::Avalonia.Data.BindingPriority.Template, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.TextBox.InnerRightContentProperty).ProvideValue());
 				((global::System.ComponentModel.ISupportInitialize)(rightContentPresenter)).EndInit();
 				global.PopParent();
 				((global::System.ComponentModel.ISupportInitialize)(grid)).EndInit();
