@@ -25,12 +25,12 @@ namespace PDFSignTool.Views
         {
             try
             {
-                var validCheck = this.GetChildrens<RTextBox>();
+                var textBoxes = this.GetChildrens<RTextBox>();
 
 
                 // Stops at the first text box with errors: shows its first non-null error, focuses
                 // that box and saves nothing.
-                foreach (var child in validCheck)
+                foreach (var child in textBoxes)
                 {
                     if (DataValidationErrors.GetHasErrors(child))
                     {
@@ -45,9 +45,9 @@ namespace PDFSignTool.Views
 
 
                 // Runs only after every text box passes.
-                if (!_viewModel.CheckGlyphExist(out string tips1))
+                if (!_viewModel.CheckGlyphExist(out string glyphTips))
                 {
-                    await MsgBox.Show(App.MainWindow, tips1, "保存失败", MessageBoxButtons.Ok);
+                    await MsgBox.Show(App.MainWindow, glyphTips, "保存失败", MessageBoxButtons.Ok);
                     return;
                 }
 
@@ -62,9 +62,9 @@ namespace PDFSignTool.Views
 
         private async void BtnRestoreDefault_OnClick(object sender, RoutedEventArgs e)
         {
-            var rs = await MsgBox.Show(App.MainWindow, "是否确认恢复默认设置", "恢复默认",
+            var result = await MsgBox.Show(App.MainWindow, "是否确认恢复默认设置", "恢复默认",
                 MessageBoxButtons.YesNo);
-            if (rs != MessageBoxResult.Yes)
+            if (result != MessageBoxResult.Yes)
             {
                 return;
             }
