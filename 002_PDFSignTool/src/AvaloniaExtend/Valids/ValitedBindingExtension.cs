@@ -40,7 +40,7 @@ namespace AvaloniaExtend.Valids
 
             // The same FallbackValue is also placed on the binding itself, so Avalonia uses it
             // when the binding fails.
-            var t = new Binding(Path)
+            return new Binding(Path)
             {
                 Source = Source ?? AvaloniaProperty.UnsetValue,
                 RelativeSource = RelativeSource,
@@ -49,8 +49,6 @@ namespace AvaloniaExtend.Valids
                 ConverterParameter = ConverterParameter,
                 FallbackValue = FallbackValue ?? AvaloniaProperty.UnsetValue
             };
-            
-            return t;
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ public class CertSetupViewModel : ViewModelBase, IValidatableViewModel
 
     public IObservable<bool> IsValid { get; }
 
-    #region Commands and InteractionsF
+    #region Commands and Interactions
     public Interaction<Unit, string> PromptSelectFromFile { get; }
     public Interaction<Unit, string> PromptSelectCerFromFile { get; }
     public Interaction<Unit, X509Certificate2> PromptSelectFromStore { get; }
