@@ -47,7 +47,7 @@ public class ProgramJobTests
     }
 
     [AvaloniaFact]
-    public async Task P1_MainWindowHasTheFourTabsAndTheTrialCheckIsRefused()
+    public async Task MainWindowHasTheFourTabsAndTheTrialCheckIsRefused()
     {
         var window = new MainWindow();
         window.Show();
@@ -74,7 +74,7 @@ public class ProgramJobTests
     }
 
     [AvaloniaFact]
-    public async Task P2_BatchSigningSignsEachPdfBehindTheGate()
+    public async Task BatchSigningSignsEachPdfBehindTheGate()
     {
         var pdfs = new PdfSetupViewModel();
         pdfs.Pdfs.Add(new SignPdfItem(Fixtures.Pdf(dir, "first")));
@@ -125,7 +125,7 @@ public class ProgramJobTests
     }
 
     [AvaloniaFact]
-    public async Task P3_VisualSigningSignsAtThePageAndPlaceOfTheStamp()
+    public async Task VisualSigningSignsAtThePageAndPlaceOfTheStamp()
     {
         var pdf = Fixtures.Pdf(dir, "page one", "page two");
         var config = new VisualSignConfig(new VisualSignPageViewModel(Seal(), new SignSetupSimpleViewModel(), new OpenPdfViewModel()));
@@ -161,7 +161,7 @@ public class ProgramJobTests
     }
 
     [AvaloniaFact]
-    public async Task P4_EncryptsToACerAndDecryptsWithThePfx()
+    public async Task EncryptsToACerAndDecryptsWithThePfx()
     {
         var recipient = Fixtures.Certificate("Recipient");
         var pdf = Fixtures.Pdf(dir, "secret text");
@@ -205,7 +205,7 @@ public class ProgramJobTests
     }
 
     [AvaloniaFact]
-    public void P4_ModeRadiosSwitchTheCertificateChoice()
+    public void ModeRadiosSwitchTheCertificateChoice()
     {
         var page = new EncOrDecPage();
         var window = new Window { Content = page, Width = 900, Height = 500 };
@@ -235,7 +235,7 @@ public class ProgramJobTests
     }
 
     [AvaloniaFact]
-    public void P5_SettingsAreSavedLoadedAndRestored()
+    public void SettingsAreSavedLoadedAndRestored()
     {
         var saved = SetPageViewModel.GetInstance(isView: false, isCreate: true);
         saved.Suffix = "_ok";
@@ -267,7 +267,7 @@ public class ProgramJobTests
     }
 
     [AvaloniaFact]
-    public void P5_SettingPageShowsTheRuleMessagesAndRefusesAnEmptySuffix()
+    public void SettingPageShowsTheRuleMessagesAndRefusesAnEmptySuffix()
     {
         var page = new SettingPage();
         var window = new Window { Content = page };
@@ -329,7 +329,7 @@ public class ProgramJobTests
     }
 
     [AvaloniaFact]
-    public void P5_GlyphCheckNamesTheCharactersTheFontLacks()
+    public void GlyphCheckNamesTheCharactersTheFontLacks()
     {
         var setting = SetPageViewModel.GetInstance(isView: false, isCreate: true);
         setting.FontInfo = new FontInfo { FontFamily = new FontFamily(PDFSignToolPro.Styles.Fonts.ChineseFontFamily), FontName = "Noto Serif SC" };
@@ -344,7 +344,7 @@ public class ProgramJobTests
     }
 
     [AvaloniaFact]
-    public async Task P6_ActivationNeedsACodeAndIsRefused()
+    public async Task ActivationNeedsACodeAndIsRefused()
     {
         var dialog = new RegisterPage();
         dialog.Show();
@@ -361,7 +361,7 @@ public class ProgramJobTests
     }
 
     [Fact]
-    public async Task P7_LinksOpenThroughTheDesktopShell()
+    public async Task LinksOpenThroughTheDesktopShell()
     {
         var opened = Path.Combine(dir, "opened.txt");
         var opener = Path.Combine(dir, "xdg-open");
@@ -385,7 +385,7 @@ public class ProgramJobTests
     }
 
     [Fact]
-    public void P8_SealSetupIsStoredWithItsPasswordEncryptedAndRestored()
+    public void SealSetupIsStoredWithItsPasswordEncryptedAndRestored()
     {
         var stored = Path.Combine(ParameterCache.SettingsPath, "sealsetup.json");
         var seal = new SealSetupViewModel();
@@ -414,7 +414,7 @@ public class ProgramJobTests
     }
 
     [Fact]
-    public void P9_TempCopiesAreRemovedOnTheNextStart()
+    public void TempCopiesAreRemovedOnTheNextStart()
     {
         var temp = TempFileManager.GenerateTempFrom(Fixtures.Pdf(dir, "copy me"));
         TempFileManager.Save();
