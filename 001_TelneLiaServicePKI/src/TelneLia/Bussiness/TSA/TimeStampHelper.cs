@@ -6,7 +6,6 @@ using Org.BouncyCastle.X509;
 using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.Utilities.Encoders;
-using Org.BouncyCastle.X509.Store;
 
 namespace TelneLia.Bussiness.TSA
 {
