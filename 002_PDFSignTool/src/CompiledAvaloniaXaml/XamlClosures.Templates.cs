@@ -64,7 +64,7 @@ namespace CompiledAvaloniaXaml
         protected static void BindDynamicResource(Context context, AvaloniaObject target, AvaloniaProperty property, string key)
         {
             context.ProvideTargetProperty = property;
-            IBinding binding = new DynamicResourceExtension((object)key).ProvideValue(context);
+            IBinding binding = new DynamicResourceExtension(key).ProvideValue(context);
             context.ProvideTargetProperty = null;
             AvaloniaObjectExtensions.Bind(target, property, binding, null);
         }
@@ -85,7 +85,7 @@ namespace CompiledAvaloniaXaml
             var setter = new Setter { Property = property };
             context.PushParent(setter);
             context.ProvideTargetProperty = XamlIlHelpers.SetterValueProperty();
-            setter.Value = new DynamicResourceExtension((object)key).ProvideValue(context);
+            setter.Value = new DynamicResourceExtension(key).ProvideValue(context);
             context.ProvideTargetProperty = null;
             context.PopParent();
             return setter;

@@ -251,7 +251,7 @@ namespace CompiledAvaloniaXaml
                 // This is the same set-then-clear pattern as BindReflection. The resource key is
                 // looked up dynamically, so a change to the resource updates the brush.
                 context.ProvideTargetProperty = property;
-                IBinding binding = new DynamicResourceExtension((object)key).ProvideValue(context);
+                IBinding binding = new DynamicResourceExtension(key).ProvideValue(context);
                 context.ProvideTargetProperty = null;
                 AvaloniaObjectExtensions.Bind(target, property, binding, null);
             }

@@ -274,7 +274,7 @@ public class SetPageViewModel : ViewModelBase
                 return true;
             }
             var chars = FontHelp.UnmatchChars(WatermarkContent, FontInfo.FontFamily);
-            if (Enumerable.Any(chars))
+            if (chars.Any())
             {
                 var aggregate = string.Join("", chars.Select(c => $"'{c}'"));
                 error = $"字符 {aggregate} 不包含于该字体";
