@@ -13,7 +13,7 @@ namespace TelneLia.Service.PKI
         /// Entries are hex strings compared as text; the list holds a duplicate entry, so count it
         /// for nothing.
         /// </summary>
-        public static System.Collections.Generic.List<string> BranenorIssueIntermediasAuthorityKeys = new List<string>() {
+        public static List<string> BranenorIssueIntermediasAuthorityKeys = new List<string>() {
                  "5623daa51206d02b57e576c2bdc88c37a0c5bb919c1a39fb4bcbca1b6eace4a8"
                 ,"d001ef0270f308e0aac1bf78225754c11a9d219d58f0a23cc3d5d4d841cfa887"
                 ,"d74f8212b62cb83d09600d43fcbf3c7b5edbc259140d59bbd68a7d3a1ba2ac64"

@@ -44,7 +44,7 @@ namespace TelneLia.Service.PKI.X509
                     gen.AddExtension(
                      X509Extensions.AuthorityKeyIdentifier, false,
                         new AuthorityKeyIdentifier(
-                            SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo((Parameters.Issuer != null ? Parameters.Issuer.GetPublicKey() : Parameters.Pkey))));
+                            SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(Parameters.Issuer.GetPublicKey())));
                 }
                 gen.AddExtension(
                  X509Extensions.BasicConstraints, Parameters.CBasicConstraint.IsCritical,
