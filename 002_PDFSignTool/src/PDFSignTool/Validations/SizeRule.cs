@@ -19,12 +19,12 @@ namespace PDFSignTool.Validations
                     return new ValidationResult("值不能为空");
                 }
 
-                if (!double.TryParse(value.ToString(), out var order))
+                if (!double.TryParse(value.ToString(), out var size))
                 {
                     return new ValidationResult("值必须为数字");
                 }
 
-                if (order < 0)
+                if (size < 0)
                 {
                     return new ValidationResult("值不能为负数");
                 }

@@ -106,18 +106,18 @@ public class SealSetupViewModel : ViewModelBase, IValidatableViewModel
 
     private void ValidationRules()
     {
-        var emptyCert = this.WhenAnyValue(x => x.CertIdentifier).Select(i => !string.IsNullOrWhiteSpace(i));
-        var emptyImage = this.WhenAnyValue(x => x.SealImage).Select(i => !string.IsNullOrWhiteSpace(i));
+        var hasCert = this.WhenAnyValue(x => x.CertIdentifier).Select(i => !string.IsNullOrWhiteSpace(i));
+        var hasImage = this.WhenAnyValue(x => x.SealImage).Select(i => !string.IsNullOrWhiteSpace(i));
 
-        var certFileExist = this.WhenAnyValue(x => x.SealImage).Select(i => File.Exists(i));
-        var imageFileExist = this.WhenAnyValue(x => x.CertIdentifier, y => y.CertFrom)
+        var imageFileExist = this.WhenAnyValue(x => x.SealImage).Select(i => File.Exists(i));
+        var certFileExist = this.WhenAnyValue(x => x.CertIdentifier, y => y.CertFrom)
             .Select(i=>i.Item2 == CertSource.Store || File.Exists(i.Item1));
 
-        this.ValidationRule(vm => vm.CertIdentifier, emptyCert, "证书不能为空");
-        this.ValidationRule(vm => vm.SealImage, emptyImage, "印章不能为空");
+        this.ValidationRule(vm => vm.CertIdentifier, hasCert, "证书不能为空");
+        this.ValidationRule(vm => vm.SealImage, hasImage, "印章不能为空");
 
-        this.ValidationRule(vm => vm.CertIdentifier, imageFileExist, "证书文件不存在");
-        this.ValidationRule(vm => vm.SealImage, certFileExist, "印章文件不存在");
+        this.ValidationRule(vm => vm.CertIdentifier, certFileExist, "证书文件不存在");
+        this.ValidationRule(vm => vm.SealImage, imageFileExist, "印章文件不存在");
     }
 
     private void SetCertPath(string path)
