@@ -37,6 +37,10 @@ namespace CompiledAvaloniaXaml
             return context;
         }
 
+        /// <summary>
+        /// BeginInit comes before the push, so property changes made while building are batched
+        /// until Close calls EndInit.
+        /// </summary>
         protected static T Open<T>(Context context, T element) where T : StyledElement
         {
             ((ISupportInitialize)element).BeginInit();
@@ -44,12 +48,21 @@ namespace CompiledAvaloniaXaml
             return element;
         }
 
+        /// <summary>
+        /// The element is popped before EndInit, so initialisation completes with the context
+        /// already back at the parent level.
+        /// </summary>
         protected static void Close(Context context, StyledElement element)
         {
             context.PopParent();
             ((ISupportInitialize)element).EndInit();
         }
 
+        /// <summary>
+        /// The name is set on the element and also registered in the template's name scope.
+        /// That is what lets lookups such as PART_Head and PART_ContentPresenter find it. Names
+        /// must be unique within the scope.
+        /// </summary>
         protected static void RegisterName(Context context, StyledElement element, string name)
         {
             element.Name = name;
@@ -63,6 +76,8 @@ namespace CompiledAvaloniaXaml
 
         protected static void BindDynamicResource(Context context, AvaloniaObject target, AvaloniaProperty property, string key)
         {
+            // This is the same set-then-clear pattern as BindReflection. The resource key is
+            // looked up dynamically, so a change to the resource updates the brush.
             context.ProvideTargetProperty = property;
             IBinding binding = new DynamicResourceExtension(key).ProvideValue(context);
             context.ProvideTargetProperty = null;

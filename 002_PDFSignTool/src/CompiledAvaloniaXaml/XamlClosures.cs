@@ -198,43 +198,6 @@ namespace CompiledAvaloniaXaml
             }
 
             /// <summary>
-            /// BeginInit comes before the push, so property changes made while building are batched
-            /// until Close calls EndInit.
-            /// </summary>
-            private static T Open<T>(Context context, T element) where T : StyledElement
-            {
-                ((ISupportInitialize)element).BeginInit();
-                context.PushParent(element);
-                return element;
-            }
-
-            /// <summary>
-            /// The element is popped before EndInit, so initialisation completes with the context
-            /// already back at the parent level.
-            /// </summary>
-            private static void Close(Context context, StyledElement element)
-            {
-                context.PopParent();
-                ((ISupportInitialize)element).EndInit();
-            }
-
-            /// <summary>
-            /// The name is set on the element and also registered in the template's name scope.
-            /// That is what lets lookups such as PART_Head and PART_ContentPresenter find it. Names
-            /// must be unique within the scope.
-            /// </summary>
-            private static void RegisterName(Context context, StyledElement element, string name)
-            {
-                element.Name = name;
-                context.AvaloniaNameScope.Register(name, element);
-            }
-
-            private static void TemplateBind(AvaloniaObject target, AvaloniaProperty property, AvaloniaProperty source)
-            {
-                AvaloniaObjectExtensions.Bind(target, property, (IBinding)new TemplateBinding(source).ProvideValue(), null);
-            }
-
-            /// <summary>
             /// The target property is exposed to the extension only while it provides its value. It
             /// is then cleared, so a later extension does not see a stale target.
             /// </summary>
@@ -242,16 +205,6 @@ namespace CompiledAvaloniaXaml
             {
                 context.ProvideTargetProperty = property;
                 IBinding binding = new ReflectionBindingExtension(path).ProvideValue(context);
-                context.ProvideTargetProperty = null;
-                AvaloniaObjectExtensions.Bind(target, property, binding, null);
-            }
-
-            private static void BindDynamicResource(Context context, AvaloniaObject target, AvaloniaProperty property, string key)
-            {
-                // This is the same set-then-clear pattern as BindReflection. The resource key is
-                // looked up dynamically, so a change to the resource updates the brush.
-                context.ProvideTargetProperty = property;
-                IBinding binding = new DynamicResourceExtension(key).ProvideValue(context);
                 context.ProvideTargetProperty = null;
                 AvaloniaObjectExtensions.Bind(target, property, binding, null);
             }
